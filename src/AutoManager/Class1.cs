@@ -1,0 +1,9 @@
+namespace lorlatro.AutoManager
+{
+    public class Class1
+    {
+        public Class1()
+        {
+        }
+    }
+}
