@@ -287,6 +287,70 @@ namespace lorlatro.AutoManager
             }
         }
 
-
+        /// <summary>
+        /// 保存企业微信部门(含下级部门)成员信息
+        /// </summary>
+        /// <param name="departmentId">企业微信部门ID</param>
+        public void SaveUserInfo(string departmentId)
+        {
+            string url = string.Empty;
+            string tjson = string.Empty;
+            //获取部门成员URL
+            string userListUrl = ConfigurationManager.AppSettings["userListUrl"];
+            try
+            {
+                url = userListUrl + "?access_token=" + accessToken + "&department_id=" + departmentId + "&fetch_child=1";
+                tjson = WebRequest.HttpGet(url);
+                UserResponseReturn result = JsonConvert.DeserializeObject<UserResponseReturn>(tjson);
+                if (result.errcode != "0")
+                {
+                    warningInfo.Error("获取企业微信人员信息错误", new object[] { userListUrl, tjson });
+                    return;
+                }
+                string rydmLength = Get_XTCS("12") + "";
+                if (string.IsNullOrEmpty(rydmLength))
+                {
+                    rydmLength = "6";
+                }
+                DAO uDao = this.DataProvider.GetDao();
+                foreach (UserInfo u in result.userlist)
+                {
+                    XTCZYModelInfo xtczy = (XTCZYModelInfo)uDao.SelectObject(new XTCZYModelInfo { LOGINNAME = u.userid });
+                    BMInfo bm = (BMInfo)uDao.SelectObject(new BMInfo { BMID_WECHAT = u.main_department });
+                    RYXXInfo ryinfo = xtczy == null ? new RYXXInfo() : (RYXXInfo)uDao.SelectObject(new RYXXInfo { PERSON_ID = xtczy.PERSON_ID });
+                    ryinfo.PERSON_NAME = u.name;
+                    ryinfo.PYM = GetPYM(u.name);
+                    ryinfo.STATUS = u.status == "2" ? "0" : "1"; //0.离职，1.在职
+                    ryinfo.DEPTID = bm == null ? "" : bm.DEPTID;
+                    ryinfo.SJHM = u.mobile;
+                    ryinfo.EMAIL = u.email;
+                    if (xtczy == null)
+                    {
+                        warningInfo.Info("企业微信人员信息新增", new object[] { u });
+                        ryinfo.PERSON_ID = UpdateBHZT("RYXX");
+                        ryinfo.RYDM = UpdateBHZT("RYXX_RYDM").PadLeft(int.Parse(rydmLength), '0');
+                        ryinfo.WORK_TYPE = "0";
+                        ryinfo.DJR = "-1";
+                        ryinfo.DJRMC = "自动导入";
+                        ryinfo.DJSJ = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
+                        uDao.Insert(ryinfo);
+                        uDao.Insert(new RYXX_TYPEInfo { PERSON_ID = ryinfo.PERSON_ID, WORK_TYPE = "0" });
+                        uDao.Insert(new XTCZYModelInfo { PERSON_ID = ryinfo.PERSON_ID, LOGINNAME = u.userid });
+                    }
+                    else
+                    {
+                        warningInfo.Info("企业微信人员信息更新", new object[] { u });
+                        ryinfo.XGR = "-1";
+                        ryinfo.XGRMC = "自动导入";
+                        ryinfo.XGRQ = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
+                        uDao.Update(ryinfo);
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+                warningInfo.Error("获取企业微信人员信息错误", new object[] { userListUrl, tjson, ex });
+            }
+        }
     }
 }

@@ -6,7 +6,7 @@ using System.Data;
 using CacheLibrary;
 using System.Reflection;
 
-namespace lorlatro
+namespace lorlatro.AutoManager
 {
     /// <summary>
     /// 数据库连接信息

@@ -8,10 +8,8 @@ using System.Security.Cryptography;
 using System.Threading;
 using System.Threading.Tasks;
 using BaseUtilsNew;
-using lorlatro.FileAttach;
 using BFLogFactory;
 using DataProvider;
-using Model;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 

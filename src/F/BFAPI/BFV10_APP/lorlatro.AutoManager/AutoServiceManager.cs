@@ -11,10 +11,7 @@ using System.Text;
 using System.Threading.Tasks;
 using System.Web;
 using BFLogFactory;
-using lorlatro.BaseSettings;
-using lorlatro.DataProvider;
-using lorlatro.DataProvider.QueryRule;
-using lorlatro.DataProvider.Store;
+using DataProvider;
 using BaseUtilsNew;
 using CacheLibrary;
 using Newtonsoft.Json;
@@ -276,7 +273,7 @@ namespace lorlatro.AutoManager
         /// <returns></returns>
         private static string PostRequestData(string POSTURL, string PostData)
         {
-            HttpWebRequest httpWebRequest = (HttpWebRequest)WebRequest.Create(POSTURL);
+            HttpWebRequest httpWebRequest = (HttpWebRequest)System.Net.WebRequest.Create(POSTURL);
             httpWebRequest.Method = "POST";
 
             //转码

@@ -8,7 +8,6 @@ using lorlatro.AutoManager;
 using Newtonsoft.Json.Converters;
 using CacheLibrary;
 using BaseUtilsNew;
-using BFCommon;
 using System.Web;
 using System.Data.Odbc;
 

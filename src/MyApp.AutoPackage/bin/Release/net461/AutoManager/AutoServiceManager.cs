@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using System.Configuration;
 using Newtonsoft.Json;
 using System.Data;
-using lorlatro.Model;
 using System.Text;
 using Newtonsoft.Json.Linq;
 using BaseUtilsNew;

@@ -1,0 +1,13 @@
+-- Oracle functions that MariaDB 10.11 lacks, as stored functions (part of the database stand-in).
+SET sql_mode = '';
+DELIMITER //
+CREATE FUNCTION TO_DATE(s VARCHAR(64), f VARCHAR(64)) RETURNS DATETIME DETERMINISTIC
+BEGIN
+  RETURN STR_TO_DATE(s, REPLACE(REPLACE(REPLACE(REPLACE(REPLACE(REPLACE(UPPER(f),
+    'HH24', '%H'), 'YYYY', '%Y'), 'MM', '%m'), 'DD', '%d'), 'MI', '%i'), 'SS', '%s'));
+END//
+CREATE FUNCTION TRUNC(d DATETIME) RETURNS DATETIME DETERMINISTIC
+BEGIN
+  RETURN CAST(DATE(d) AS DATETIME);
+END//
+DELIMITER ;
