@@ -31,6 +31,7 @@ namespace BFLogFactory
 
         private static string Text(object item)
         {
+            if (item is object[] items) return string.Join(" | ", items.Select(Text));
             if (item is System.Data.DataRow row) item = row.ItemArray;
             if (item == null || item is string || item is Exception) return Convert.ToString(item);
             try

@@ -111,7 +111,7 @@ namespace lorlatro.AutoManager
                             }
                             else if (rg.errcode == "40014" || rg.errcode == "42001")
                             {
-                                accessToken = "";
+                                System.Web.HttpRuntime.Cache.Remove("LORLATRO_FDBH_WECHAT_ACCESTOKEN_");
                                 AutoGetWeChatDepartmentList(ref rMsg);
                             }
                             return true;
@@ -181,7 +181,7 @@ namespace lorlatro.AutoManager
                                     }
                                     else if (rg.errcode == "40014" || rg.errcode == "42001")
                                     {
-                                        accessToken = "";
+                                        System.Web.HttpRuntime.Cache.Remove("LORLATRO_FDBH_WECHAT_ACCESTOKEN_" + fddef.FDBH);
                                         AutoGetWeChatDepartmentList(ref rMsg);
                                     }
                                 }
