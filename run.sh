@@ -15,12 +15,12 @@ for project in stubs/PlatformServices tests examples/AutoServiceHost; do
   dotnet build -nologo -v q "$project"
 done
 port=18080
-if ! (echo > /dev/tcp/127.0.0.1/$port) 2>/dev/null; then
-  mkdir -p .run
-  nohup mono stubs/PlatformServices/bin/Debug/net48/PlatformServices.exe $port \
-    "${PLATFORM_DATA:-$root/examples/AutoServiceHost/platform-data.json}" > .run/platform.log 2>&1 &
-  for i in $(seq 30); do (echo > /dev/tcp/127.0.0.1/$port) 2>/dev/null && break; sleep 1; done
-fi
+mkdir -p .run
+[ -f .run/platform.pid ] && kill "$(cat .run/platform.pid)" 2>/dev/null && sleep 1
+nohup mono stubs/PlatformServices/bin/Debug/net48/PlatformServices.exe $port \
+  "${PLATFORM_DATA:-$root/examples/AutoServiceHost/platform-data.json}" > .run/platform.log 2>&1 &
+echo $! > .run/platform.pid
+for i in $(seq 30); do (echo > /dev/tcp/127.0.0.1/$port) 2>/dev/null && break; sleep 1; done
 case "$1" in
   test)
     status=0
