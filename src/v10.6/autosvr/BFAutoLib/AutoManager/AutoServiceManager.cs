@@ -58,7 +58,7 @@ namespace lorlatro.AutoManager
                     warningInfo.Error("获取4A平台组织数据", sp);
                     if (sp.code == "1000")
                     {
-                        Save4ABminfo(sp.data, Url_atfourQueryDepartment, this.accessToken, authKey);
+                        Save4ABminfo(sp.data, Url_atfourQueryDepartment, accessToken, authKey);
                         return true;
                     }
                     else
@@ -87,6 +87,41 @@ namespace lorlatro.AutoManager
         public bool Save4ABminfo(BMResponseitem_4A res, string url, string accesstoken, string appId)
         {
 
+            DAOBase dao = DataProvider.GetDao();
+            foreach (var item in res.data)
+            {
+                var bm = (IMP_BMInfo)dao.SelectObject(new IMP_BMInfo { DEPNUM = item.depNum });
+                if (bm == null)
+                {
+                    IMP_BMInfo Bm = new IMP_BMInfo();
+                    Bm.NAME = item.name;
+                    Bm.DEPNUM = item.depNum;
+                    Bm.PARENTNUM = item.parentNum;
+                    Bm.PARENTNUMS = item.parentNums;
+                    Bm.STATUS = item.status;
+                    Bm.ATTRS = Newtonsoft.Json.JsonConvert.SerializeObject(item.attrs);
+                    Bm.SORT = item.sort;
+                    Bm.DJSJ = DateTime.Now.ToString();
+                    Bm.CLBJ = "0";
+                    dao.Insert(Bm);
+
+                }
+                else
+                {
+                    bm.NAME = item.name;
+                    bm.PARENTNUM = item.parentNum;
+                    bm.PARENTNUMS = item.parentNums;
+                    bm.STATUS = item.status;
+                    bm.ATTRS = Newtonsoft.Json.JsonConvert.SerializeObject(item.attrs);
+                    bm.SORT = item.sort;
+                    bm.CLBJ = "0";
+                    bm.DJSJ = DateTime.Now.ToString();
+                    dao.Update(bm);
+                }
+
+
+            }
+
             if (res.hasPaged && res.hasNext)
             {
                 int pageNo;
@@ -108,44 +143,6 @@ namespace lorlatro.AutoManager
                 {
                     warningInfo.Error("获取4A平台组织数据错误", result, sp, sp.msg);
                     return false;
-                }
-
-            }
-            else
-            {
-                DAOBase dao = DataProvider.GetDao();
-                foreach (var item in res.data)
-                {
-                    var bm = (IMP_BMInfo)dao.SelectObject(new IMP_BMInfo { DEPNUM = item.depNum });
-                    if (bm == null)
-                    {
-                        IMP_BMInfo Bm = new IMP_BMInfo();
-                        Bm.NAME = item.name;
-                        Bm.DEPNUM = item.depNum;
-                        Bm.PARENTNUM = item.parentNum;
-                        Bm.PARENTNUMS = item.parentNums;
-                        Bm.STATUS = item.status;
-                        Bm.ATTRS = Newtonsoft.Json.JsonConvert.SerializeObject(item.attrs);
-                        Bm.SORT = item.sort;
-                        Bm.DJSJ = DateTime.Now.ToString();
-                        Bm.CLBJ = "0";
-                        dao.Insert(Bm);
-
-                    }
-                    else
-                    {
-                        bm.NAME = item.name;
-                        bm.PARENTNUM = item.parentNum;
-                        bm.PARENTNUMS = item.parentNums;
-                        bm.STATUS = item.status;
-                        bm.ATTRS = Newtonsoft.Json.JsonConvert.SerializeObject(item.attrs);
-                        bm.SORT = item.sort;
-                        bm.CLBJ = "0";
-                        bm.DJSJ = DateTime.Now.ToString();
-                        dao.Update(bm);
-                    }
-
-
                 }
 
             }
@@ -331,7 +328,7 @@ namespace lorlatro.AutoManager
                     warningInfo.Error("获取4A平台用户数据", sp.code, sp.msg);
                     if (sp.code == "1000")
                     {
-                        Save4AUserinfo(sp.data, Url_atfourQueryDepartment, this.accessToken, authKey);
+                        Save4AUserinfo(sp.data, Url_atfourQueryDepartment, accessToken, authKey);
                         return true;
                     }
                     else
@@ -360,6 +357,45 @@ namespace lorlatro.AutoManager
         public bool Save4AUserinfo(USERResponseitem_4A res, string url, string accesstoken, string appId)
         {
 
+            DAOBase dao = DataProvider.GetDao();
+            foreach (var item in res.data)
+            {
+                var user = (IMP_RYXXInfo)dao.SelectObject(new IMP_RYXXInfo { PRINCIPALID = item.principalId});
+                if (user == null)
+                {
+                    IMP_RYXXInfo User = new IMP_RYXXInfo();
+                    User.PRINCIPALID = item.principalId;
+                    User.SORT = item.sort;
+                    User.PASSWORD = item.password;
+                    User.STATUS = item.status;
+                    User.USER_NAME = item.attributes.realName;
+                    User.DEPTNUMS = item.attributes.deptNums;
+                    User.SJHM = item.attributes.phone;
+                    User.EMAIL = item.attributes.email;
+                    User.DJSJ = DateTime.Now.ToString();
+                    User.DEPTNUM =  item.deptNums[0];
+                    User.CLBJ = "0";
+                    dao.Insert(User);
+
+                }
+                else
+                {
+                    user.SORT = item.sort;
+                    user.PASSWORD = item.password;
+                    user.STATUS = item.status;
+                    user.USER_NAME = item.attributes.realName;
+                    user.DEPTNUMS = item.attributes.deptNums;
+                    user.DJSJ = DateTime.Now.ToString();
+                    user.DEPTNUM = item.deptNums[0];
+                    user.SJHM = item.attributes.phone;
+                    user.EMAIL = item.attributes.email;
+                    user.CLBJ = "0";
+                    dao.Update(user);
+                }
+                
+
+            }
+
             if (res.hasPaged && res.hasNext)
             {
                 int pageNo;
@@ -381,48 +417,6 @@ namespace lorlatro.AutoManager
                 {
                     warningInfo.Error("获取4A平台组织数据错误", result, sp, sp.msg);
                     return false;
-                }
-
-            }
-            else
-            {
-                DAOBase dao = DataProvider.GetDao();
-                foreach (var item in res.data)
-                {
-                    var user = (IMP_RYXXInfo)dao.SelectObject(new IMP_RYXXInfo { PRINCIPALID = item.principalId});
-                    if (user == null)
-                    {
-                        IMP_RYXXInfo User = new IMP_RYXXInfo();
-                        User.PRINCIPALID = item.principalId;
-                        User.SORT = item.sort;
-                        User.PASSWORD = item.password;
-                        User.STATUS = item.status;
-                        User.USER_NAME = item.attributes.realName;
-                        User.DEPTNUMS = item.attributes.deptNums;
-                        User.SJHM = item.attributes.phone;
-                        User.EMAIL = item.attributes.email;
-                        User.DJSJ = DateTime.Now.ToString();
-                        User.DEPTNUM =  item.deptNums[0];
-                        User.CLBJ = "0";
-                        dao.Insert(User);
-
-                    }
-                    else
-                    {
-                        user.SORT = item.sort;
-                        user.PASSWORD = item.password;
-                        user.STATUS = item.status;
-                        user.USER_NAME = item.attributes.realName;
-                        user.DEPTNUMS = item.attributes.deptNums;
-                        user.DJSJ = DateTime.Now.ToString();
-                        user.DEPTNUM = item.deptNums[0];
-                        user.SJHM = item.attributes.phone;
-                        user.EMAIL = item.attributes.email;
-                        user.CLBJ = "0";
-                        dao.Update(user);
-                    }
-                    
-
                 }
 
             }
