@@ -30,6 +30,12 @@ namespace Tests
             foreach (string sql in sqls) Main.ExecuteNonQuery(sql);
         }
 
+        public static void ExecIn(string database, params string[] sqls)
+        {
+            var provider = new MySqlDataProvider(Connection(database));
+            foreach (string sql in sqls) provider.ExecuteNonQuery(sql);
+        }
+
         public static DataTable Query(string sql) => Main.ExecuteTable(sql);
 
         public static string Scalar(string sql)

@@ -210,7 +210,7 @@ namespace lorlatro.AutoManager
                                             {
                                                 LOGID = DateTime.Now.ToString("yyyyMMddHHmmssfff") +
                                                 strMsgID.PadLeft(5, '0') +
-                                                iNow.ToString().PadLeft(8, '0'),
+                                                la.Count.ToString().PadLeft(8, '0'),
                                                 ID = rr["XMID"].ToString(),
                                                 SYSID = "0",
                                                 DJSJ = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"),
@@ -248,7 +248,7 @@ namespace lorlatro.AutoManager
                                                 {
                                                     LOGID = DateTime.Now.ToString("yyyyMMddHHmmssfff") +
                                                           strMsgID.PadLeft(5, '0') +
-                                                          iNow.ToString().PadLeft(8, '0'),
+                                                          la.Count.ToString().PadLeft(8, '0'),
                                                     ID = rr["XMID"].ToString(),
                                                     SYSID = "0",
                                                     DJSJ = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"),
@@ -270,7 +270,7 @@ namespace lorlatro.AutoManager
                                             {
                                                 LOGID = DateTime.Now.ToString("yyyyMMddHHmmssfff") +
                                                 strMsgID.PadLeft(5, '0') +
-                                                iNow.ToString().PadLeft(8, '0'),
+                                                la.Count.ToString().PadLeft(8, '0'),
                                                 ID = rr["XMID"].ToString(),
                                                 SYSID = "0",
                                                 DJSJ = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"),

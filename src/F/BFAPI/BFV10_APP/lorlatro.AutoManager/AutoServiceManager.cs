@@ -252,6 +252,33 @@ namespace lorlatro.AutoManager
 
                 Parallel.ForEach(dtWarngingDef.AsEnumerable(), (item) =>
                 {
+                    Bfv10WarnInfo warnInfo = new Bfv10WarnInfo
+                    {
+                        sysid = item["SYSID"].ToString(),
+                        title = item["TITLE"].ToString(),
+                        message = item["MESSAGE"].ToString()
+                    };
+                    Task task = Task.Factory.StartNew(() =>
+                    {
+                        try
+                        {
+                            string sendMsg;
+                            ProcessBFPLATFun(serverUrl, JsonConvert.SerializeObject(warnInfo), appKey, appSecret, apiName, out sendMsg);
+                            if (!string.IsNullOrEmpty(sendMsg))
+                            {
+                                warningInfo.Error("BFV10预警推送失败", warnInfo, sendMsg);
+                            }
+                        }
+                        catch (Exception exp)
+                        {
+                            warningInfo.Error("BFV10预警推送失败", warnInfo, exp);
+                        }
+                        UpdateWaringDefLastExecTime(DataProvider, item["ID"].ToString());
+                    });
+                    if (!task.Wait(timeOut))
+                    {
+                        warningInfo.Error("BFV10预警推送超时", warnInfo);
+                    }
                 });
 
             }
