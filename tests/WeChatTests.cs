@@ -15,8 +15,8 @@ namespace Tests
         private const string Departments = "{id:'1',name:'HQ',parentid:'0',order:'1'},{id:'2',name:'Finance',parentid:'1',order:'2'},"
             + "{id:'3',name:'IT',parentid:'1',order:'1'},{id:'4',name:'East',parentid:'0',order:'1'},{id:'5',name:'Desk',parentid:'3',order:'1'}";
 
-        private static string Member(string userid, string mobile, string department) =>
-            "{userid:'" + userid + "',name:'" + userid + "',mobile:'" + mobile + "',status:'1',main_department:'" + department + "',department:['" + department + "']}";
+        private static string Member(string userid, string mobile, string department, string name = null) =>
+            "{userid:'" + userid + "',name:'" + (name ?? userid) + "',mobile:'" + mobile + "',status:'1',main_department:'" + department + "',department:['" + department + "']}";
 
         private static void Reset(string codingJlbh)
         {
@@ -74,17 +74,17 @@ namespace Tests
         public void QyWeixinUserinfo_SavesDepartmentsAndMembersOnceAndUpdatesThemOnTheNextRun()
         {
             Reset("101");
-            Source(Corp("hq-corp", "hq-secret", Departments, Member("zhang", "111", "2") + "," + Member("li", "222", "5")));
+            Source(Corp("hq-corp", "hq-secret", Departments, Member("zhang", "111", "2", "张三") + "," + Member("li", "222", "5")));
 
             Run(true);
-            Source(Corp("hq-corp", "hq-secret", Departments.Replace("Finance", "Accounts"), Member("zhang", "333", "2") + "," + Member("li", "222", "5")));
+            Source(Corp("hq-corp", "hq-secret", Departments.Replace("Finance", "Accounts"), Member("zhang", "333", "2", "张三") + "," + Member("li", "222", "5")));
             Run(true);
 
             Assert.Equal("5", Db.Scalar("SELECT COUNT(1) FROM BM"));
             Assert.Equal("01001|Accounts", Db.Scalar("SELECT BMDM || '|' || DEPT_NAME FROM BM WHERE BMID_WECHAT = 2"));
             Assert.Equal("01002001", Db.Scalar("SELECT BMDM FROM BM WHERE BMID_WECHAT = 5"));
             Assert.Equal("2", Db.Scalar("SELECT COUNT(1) FROM RYXX"));
-            Assert.Equal("333|1", Db.Scalar("SELECT R.SJHM || '|' || R.STATUS FROM RYXX R, XTCZY X, BM B WHERE R.PERSON_ID = X.PERSON_ID AND X.LOGINNAME = 'zhang' AND R.DEPTID = B.DEPTID AND B.BMID_WECHAT = 2"));
+            Assert.Equal("333|1|ZS", Db.Scalar("SELECT R.SJHM || '|' || R.STATUS || '|' || R.PYM FROM RYXX R, XTCZY X, BM B WHERE R.PERSON_ID = X.PERSON_ID AND X.LOGINNAME = 'zhang' AND R.DEPTID = B.DEPTID AND B.BMID_WECHAT = 2"));
             Assert.Equal("1", Db.Scalar("SELECT COUNT(1) FROM XTCZY X, RYXX_TYPE T, BM B, RYXX R WHERE X.LOGINNAME = 'li' AND T.PERSON_ID = X.PERSON_ID AND R.PERSON_ID = X.PERSON_ID AND R.DEPTID = B.DEPTID AND B.BMID_WECHAT = 5"));
         }
 

@@ -2,6 +2,7 @@
 // and prints its result and rMsg.
 using System;
 using System.Reflection;
+using System.Text;
 using lorlatro.AutoManager;
 
 namespace AutoServiceHost
@@ -10,6 +11,7 @@ namespace AutoServiceHost
     {
         public static int Main(string[] args)
         {
+            Console.OutputEncoding = new UTF8Encoding(false);
             int failed = 0;
             foreach (string name in args)
             {
