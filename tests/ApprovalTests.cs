@@ -53,6 +53,18 @@ namespace Tests
         }
 
         [Fact]
+        public void ProcessSPLCService_DropsABranchWhoseConditionFindsNoRowsAndApprovesTheOther()
+        {
+            Flow("splc-secret", "13, 1", null);
+            Db.Exec("UPDATE ZS_SPLCTJ SET TJSQL = 'SELECT 1 FROM DUAL WHERE :JLBH = 0'",
+                "INSERT INTO ZS_SPLCTJ (ID, JGID, TJZT, TJSQL) VALUES (11, 12, 1, 'select jlbh from zs_djspitem where jlbh = :jlbh')");
+
+            Run();
+
+            Assert.Equal("11:-1:-1:12:0:", Item(2));
+        }
+
+        [Fact]
         public void ProcessSPLCService_LeavesSeveralPassingBranchesToAPersonAndPostsAnEarlierResult()
         {
             Flow("splc-secret", "12, 1;13, 1", "{\"checked\":\"earlier\"}");

@@ -1,3 +1,4 @@
+using System.Linq;
 using lorlatro.AutoManager;
 using Newtonsoft.Json.Linq;
 using Xunit;
@@ -56,7 +57,7 @@ namespace Tests
         }
 
         [Fact]
-        public void SaveCzyFdqx_GivesNewStoresToPersonsWithoutStoreRightsAndCallsCrmOnlyWhenConfigured()
+        public void SaveCzyFdqx_GivesNewStoresToPersonsWithoutStoreRightsAndMarksThemSyncedOnceCrmAccepts()
         {
             Db.Clear("RYXX", "BM", "FDDEF", "CZYGROUP_FDQX", "BFSYS_APPS");
             Db.Exec("INSERT INTO FDDEF (FDBH, ADDBJ) VALUES (1, 1)", "INSERT INTO FDDEF (FDBH, ADDBJ) VALUES (2, 2)", "INSERT INTO FDDEF (FDBH, ADDBJ) VALUES (3, 1)",
@@ -67,15 +68,18 @@ namespace Tests
 
             Assert.True(AutoServiceManager.S_AutoSaveCzyFdqx(ref msg), msg);
             Assert.Empty(Platform.Records());
-            Db.Exec("UPDATE FDDEF SET ADDBJ = 1 WHERE FDBH = 3",
-                "INSERT INTO BFSYS_APPS (SYSID, APPNAME, APPURL, APPKEY, APPSECRET) VALUES (301, 'CRM接口服务', 'http://127.0.0.1:18080/bfplat', 'crm', 'crm-secret')");
+            Assert.Equal("1,2,1", Db.Scalar("SELECT GROUP_CONCAT(ADDBJ ORDER BY FDBH SEPARATOR ',') FROM FDDEF"));
+            Db.Exec("INSERT INTO BFSYS_APPS (SYSID, APPNAME, APPURL, APPKEY, APPSECRET) VALUES (301, 'CRM接口服务', 'http://127.0.0.1:18080/bfplat', 'crm', 'wrong-secret')");
+            Assert.True(AutoServiceManager.S_AutoSaveCzyFdqx(ref msg), msg);
+            Assert.Equal("1,2,1", Db.Scalar("SELECT GROUP_CONCAT(ADDBJ ORDER BY FDBH SEPARATOR ',') FROM FDDEF"));
+            Db.Exec("UPDATE BFSYS_APPS SET APPSECRET = 'crm-secret'");
             Assert.True(AutoServiceManager.S_AutoSaveCzyFdqx(ref msg), msg);
 
             Assert.Equal("100000008:1,100000008:3", Db.Scalar("SELECT GROUP_CONCAT(ID || ':' || FDBH ORDER BY FDBH SEPARATOR ',') FROM CZYGROUP_FDQX"));
             Assert.Equal("2,2,2", Db.Scalar("SELECT GROUP_CONCAT(ADDBJ ORDER BY FDBH SEPARATOR ',') FROM FDDEF"));
-            JToken call = Assert.Single(Platform.Records());
-            Assert.Equal("BFPLAT.CRM.UPDATEPERSONQX", (string)call["op"]);
-            Assert.Equal("8|3", (string)call["body"]["data"]["PERSON_ID"] + "|" + (string)call["body"]["data"]["FDBH"]);
+            JArray calls = Platform.Records();
+            Assert.All(calls, call => Assert.Equal("BFPLAT.CRM.UPDATEPERSONQX", (string)call["op"]));
+            Assert.Equal("8|1,8|3", string.Join(",", calls.Select(call => (string)call["body"]["data"]["PERSON_ID"] + "|" + (string)call["body"]["data"]["FDBH"])));
         }
     }
 }

@@ -1,3 +1,4 @@
+using System.Linq;
 using System.Net;
 using lorlatro.AutoManager;
 using Newtonsoft.Json.Linq;
@@ -24,6 +25,19 @@ namespace Tests
             Assert.Equal("crm:10.0.0.3:9101,gateway:10.0.0.1:9001,gateway:10.0.0.2:9001",
                 Db.Scalar("SELECT GROUP_CONCAT(SERVICE_NAME || ':' || IP || ':' || PORT ORDER BY SERVICE_NAME, IP SEPARATOR ',') FROM BFV10_SERVER_LIST"));
             Assert.Equal("0", Db.Scalar("SELECT COUNT(1) FROM BFV10_SERVER_LIST WHERE UPDATE_TIME < SYSDATE - INTERVAL 1 DAY"));
+        }
+
+        [Fact]
+        public void GetNacosServerInfo_StoresEachOfManyInstancesCollectedAtOnce()
+        {
+            Db.Clear("BFV10_SERVER_LIST");
+            Platform.SetData(new JObject { ["nacos"] = new JObject { ["instances"] = new JArray(Enumerable.Range(1, 150)
+                .Select(i => new JObject { ["serviceName"] = "pos", ["ip"] = "10.1.0." + i, ["port"] = 9000 })) } });
+            string msg = "";
+
+            Assert.True(AutoServiceManager.S_AutoGetNacosServerInfo(ref msg), msg);
+
+            Assert.Equal("150", Db.Scalar("SELECT COUNT(1) FROM BFV10_SERVER_LIST"));
         }
     }
 }

@@ -22,10 +22,10 @@ namespace Tests
                 "INSERT INTO BFCHECKDEFITEM VALUES (1, 2, 'boss', 1, 'T1', NULL, NULL)");
         }
 
-        private static void Check(int lx, string sqlA, string due = "NULL", string zxlx = "0", string maxTimes = "1") =>
+        private static void Check(int lx, string sqlA, string due = "NULL", string zxlx = "0", string maxTimes = "1", string jgsj = "1") =>
             Db.Exec("INSERT INTO BFCHECKDEF (XMID, XMMC, XXMB, CONA, SQLA, CONB, SQLB, CONC, STATUS, LX, ZXLX, JGSJ, LAST_EXEC_TIME, MAX_EXEC_TIMES) VALUES "
                 + "(1, 'orders', '" + (lx == 1 ? "[XMMC] [GROUPNAME] [NAME]: [DATAA]/[DATAB]" : "order [JLBH] of [XSJE]") + "', 1, '" + sqlA + "', 2, '" + Orders + "', 1, 1, "
-                + lx + ", " + zxlx + ", 1, " + due + ", " + maxTimes + ")");
+                + lx + ", " + zxlx + ", " + jgsj + ", " + due + ", " + maxTimes + ")");
 
         private static string Logs() =>
             Db.Scalar("SELECT GROUP_CONCAT(SENDUSERS || ':' || LOG_CONTENT || ':' || NVL(CHANNELID, 0) ORDER BY SENDUSERS, LOG_CONTENT SEPARATOR ',') FROM BFV10_WARNING_LOG");
@@ -77,6 +77,21 @@ namespace Tests
         }
 
         [Fact]
+        public void AutoCheckAndWarningMessage_LeaveADefinitionRunWithinItsInterval()
+        {
+            foreach (int lx in new[] { 1, 0 })
+            {
+                Reset(true);
+                Check(lx, Orders, "SYSDATE - INTERVAL 10 MINUTE", jgsj: "3600");
+
+                Run(lx == 1 ? (Job)AutoServiceManager.S_AutoCheck : AutoServiceManager.S_WarningMessage);
+
+                Assert.Equal("0", Db.Scalar("SELECT COUNT(1) FROM BFDATACHECK"));
+                Assert.Equal("0", Db.Scalar("SELECT COUNT(1) FROM BFV10_WARNING_LOG"));
+            }
+        }
+
+        [Fact]
         public void WarningMessage_FillsTheTemplateForEachRowAndRecipient()
         {
             Reset(false);
@@ -91,7 +106,7 @@ namespace Tests
         public void WarningMessageNew_LogsEachRowForItsRecipientsUpToMaxExecTimes()
         {
             Reset(false);
-            Check(0, "SELECT JLBH, XSJE FROM B2C_DHD WHERE XSJE >= 70 AND SYSDATE >= TO_DATE('':LASTEXECTIME'', ''YYYY-MM-DD HH:MI:SS'')", maxTimes: "2");
+            Check(0, "SELECT JLBH, XSJE FROM B2C_DHD WHERE XSJE >= 70 AND SYSDATE >= TO_DATE('':LASTEXECTIME'', ''YYYY-MM-DD HH24:MI:SS'')", maxTimes: "2");
 
             for (int i = 0; i < 3; i++)
             {
@@ -105,14 +120,43 @@ namespace Tests
         }
 
         [Fact]
-        public void WarningMessageNew_LeavesADefinitionThatIsNotDue()
+        public void WarningMessageNew_ReadsOnlyTheRowsAfterAnAfternoonLastRun()
         {
             Reset(false);
-            Check(0, "SELECT JLBH, XSJE FROM B2C_DHD", "SYSDATE", "4");
+            Db.Exec("UPDATE B2C_DHD SET DHRQ = CAST(CURDATE() AS DATETIME) - INTERVAL 10 HOUR WHERE JLBH = 1",
+                "UPDATE B2C_DHD SET DHRQ = CAST(CURDATE() AS DATETIME) - INTERVAL 8 HOUR WHERE JLBH = 3");
+            Check(0, "SELECT JLBH, XSJE FROM B2C_DHD WHERE DHRQ > TO_DATE('':LASTEXECTIME'', ''YYYY-MM-DD HH24:MI:SS'')", "CAST(CURDATE() AS DATETIME) - INTERVAL 9 HOUR");
 
             Run(AutoServiceManager.S_WarningMessageNew);
 
-            Assert.Equal("0", Db.Scalar("SELECT COUNT(1) FROM BFV10_WARNING_LOG"));
+            Assert.Equal("order 3 of 70.00", Db.Scalar("SELECT GROUP_CONCAT(DISTINCT LOG_CONTENT) FROM BFV10_WARNING_LOG"));
+        }
+
+        [Fact]
+        public void WarningMessageNew_KeepsTheRecipientsFoundBeforeAFailingRecipientQuery()
+        {
+            Reset(false);
+            Check(0, "SELECT JLBH, XSJE FROM B2C_DHD WHERE XSJE >= 70");
+            Db.Exec("INSERT INTO BFCHECKDEFITEM VALUES (1, 1, NULL, 1, 'T1', 'SELECT LOGINNAME FROM NO_SUCH_TABLE', 2)");
+
+            Run(AutoServiceManager.S_WarningMessageNew);
+
+            Assert.Equal("admin,boss,clerk", Db.Scalar("SELECT GROUP_CONCAT(DISTINCT SENDUSERS ORDER BY SENDUSERS SEPARATOR ',') FROM BFV10_WARNING_LOG WHERE LOG_CONTENT = 'order 3 of 70.00'"));
+            Assert.Equal("1", Db.Scalar("SELECT COUNT(1) FROM BFCHECKDEF WHERE LAST_EXEC_TIME IS NOT NULL"));
+        }
+
+        [Fact]
+        public void WarningMessageNew_LeavesADefinitionThatIsNotDue()
+        {
+            foreach (string[] notDue in new[] { new[] { "SYSDATE", "4" }, new[] { "SYSDATE - INTERVAL 10 MINUTE", "2" } })
+            {
+                Reset(false);
+                Check(0, "SELECT JLBH, XSJE FROM B2C_DHD", notDue[0], notDue[1]);
+
+                Run(AutoServiceManager.S_WarningMessageNew);
+
+                Assert.Equal("0", Db.Scalar("SELECT COUNT(1) FROM BFV10_WARNING_LOG"));
+            }
         }
 
         private static void PendingLogs()
@@ -140,7 +184,7 @@ namespace Tests
         }
 
         [Fact]
-        public void SendBfv10WarningLogMessage_RefusedByTheGatewayLeavesMinusOneWithTheReason()
+        public void SendBfv10WarningLogMessage_RefusedOrUnreachableGatewayLeavesMinusOne()
         {
             PendingLogs();
 
@@ -149,6 +193,13 @@ namespace Tests
 
             Assert.Equal("-1:verifycode error", Db.Scalar("SELECT DISTINCT STATUS || ':' || REMARK FROM BFV10_WARNING_LOG"));
             Assert.Empty(Platform.Records());
+
+            PendingLogs();
+
+            using (Settings.Set("bfplatServerUrl", "http://127.0.0.1:1/bfplat"))
+                Run(AutoServiceManager.S_AutoSendBfv10WarningLogMessage);
+
+            Assert.Equal("-1", Db.Scalar("SELECT DISTINCT STATUS FROM BFV10_WARNING_LOG"));
         }
 
         [Fact]
@@ -156,7 +207,8 @@ namespace Tests
         {
             Reset(false);
             Db.Exec("INSERT INTO BFV10_WARNING_DEF VALUES (1, 7, 'stock', 'stock below minimum', 1, 60, NULL)",
-                "INSERT INTO BFV10_WARNING_DEF VALUES (2, 7, 'later', 'not yet', 1, 60, ADD_MONTHS(SYSDATE, 1))");
+                "INSERT INTO BFV10_WARNING_DEF VALUES (2, 7, 'later', 'not yet', 1, 60, ADD_MONTHS(SYSDATE, 1))",
+                "INSERT INTO BFV10_WARNING_DEF VALUES (3, 7, 'hourly', 'sent 10 minutes ago', 1, 3600, SYSDATE - INTERVAL 10 MINUTE)");
             Platform.SetData(JObject.Parse("{bfplat:{apps:{autosvr:'autosvr-secret'}}}"));
 
             Run(AutoServiceManager.S_AutoMsmqSendWarningMessage);

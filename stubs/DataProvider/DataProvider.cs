@@ -268,6 +268,7 @@ namespace DataProvider
                     dt.Rows.Add(values);
                 }
             }
+            dt.AcceptChanges();
             return dt;
         }
 

@@ -36,7 +36,7 @@ namespace lorlatro.AutoManager
                     {
                         mlist.Add(new BFV10_SERVER_LISTInfo
                         {
-                            ID = GenerateTimestampId().Substring(0, 19),
+                            ID = GenerateTimestampId().Remove(16, 1),
                             IP = ss.host,
                             PORT = ss.port,
                             SERVICE_NAME = ServiceName,
@@ -78,12 +78,13 @@ namespace lorlatro.AutoManager
         }
 
 
+        private static int timestampIdSequence;
+
         public static string GenerateTimestampId()
         {
-            Random random = new Random();
             string timestamp = DateTime.Now.ToString("yyyyMMddHHmmssfff");
-            string randomNumber = random.Next(1, 1000).ToString().PadLeft(3, '0');
-            return timestamp + randomNumber;
+            string sequenceNumber = (System.Threading.Interlocked.Increment(ref timestampIdSequence) % 1000).ToString().PadLeft(3, '0');
+            return timestamp + sequenceNumber;
         }
 
 

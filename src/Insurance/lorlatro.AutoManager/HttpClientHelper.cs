@@ -140,7 +140,7 @@ namespace lorlatro.AutoManager
 
         public bool IsError()
         {
-            return RetCode == 0 && SubRetCode == 0;
+            return RetCode != 0 || SubRetCode != 0;
         }
     }
 }

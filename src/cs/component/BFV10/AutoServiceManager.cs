@@ -39,7 +39,7 @@ namespace lorlatro.AutoManager
 	                                IC.DBTYPE DBTYPEC,
 	                                A.STATUS,
 	                                TO_CHAR(NVL(A.LAST_EXEC_TIME,
-	                                SYSDATE),'YYYY-MM-DD HH:MI:SS') LASTEXECTIME,
+	                                SYSDATE),'YYYY-MM-DD HH24:MI:SS') LASTEXECTIME,
                                     NVL(A.MAX_EXEC_TIMES,1) MAX_EXEC_TIMES
                                 from
 	                                BFCHECKDEF A
@@ -88,8 +88,8 @@ namespace lorlatro.AutoManager
 	                            IC.CONNECTION CONC,
 	                            IC.DBTYPE DBTYPEC,
 	                            A.STATUS,
-	                            TO_CHAR(IFNULL(A.LAST_EXEC_TIME,
-	                            SYSDATE()),'YYYY-MM-DD HH:MI:SS') LASTEXECTIME,
+	                            DATE_FORMAT(IFNULL(A.LAST_EXEC_TIME,
+	                            SYSDATE()),'%Y-%m-%d %H:%i:%s') LASTEXECTIME,
                                 IFNULL(A.MAX_EXEC_TIMES,1) MAX_EXEC_TIMES
                             from
 	                            BFCHECKDEF A
@@ -104,14 +104,14 @@ namespace lorlatro.AutoManager
 	                            AND A.LX = 0
 	                            AND
 	                            (case
-		                            A.ZXLX WHEN 0 THEN sysdate()-IFNULL(A.JGSJ,
-		                            1)* 1 /(24 * 3600)
-		                            WHEN 1 THEN sysdate()-IFNULL(A.JGSJ,
-		                            1)* 1 /(24 * 60)
-		                            WHEN 2 THEN sysdate()-IFNULL(A.JGSJ,
-		                            1)* 1 / 24
-		                            WHEN 3 THEN sysdate()-IFNULL(A.JGSJ,
-		                            1)* 1
+		                            A.ZXLX WHEN 0 THEN ADDDATE(sysdate(), INTERVAL -1 * IFNULL(A.JGSJ,
+		                            1) SECOND)
+		                            WHEN 1 THEN ADDDATE(sysdate(), INTERVAL -1 * IFNULL(A.JGSJ,
+		                            1) MINUTE)
+		                            WHEN 2 THEN ADDDATE(sysdate(), INTERVAL -1 * IFNULL(A.JGSJ,
+		                            1) HOUR)
+		                            WHEN 3 THEN ADDDATE(sysdate(), INTERVAL -1 * IFNULL(A.JGSJ,
+		                            1) DAY)
 		                            WHEN 4 THEN ADDDATE(sysdate(),
 		                            INTERVAL -1 * IFNULL(A.JGSJ,
 		                            1) MONTH)
@@ -120,7 +120,7 @@ namespace lorlatro.AutoManager
 		                            1) MONTH)
 	                            END)
                                  >(IFNULL(A.LAST_EXEC_TIME,
-	                            sysdate() - 1))";
+	                            ADDDATE(sysdate(), INTERVAL -1 DAY)))";
                 }
 
                 DataTable checkDataTable = DataProvider.ExecuteTable(strSQL);
@@ -284,7 +284,7 @@ namespace lorlatro.AutoManager
                                         }
                                     }
                                 }
-                                catch (WebException ex)
+                                catch (Exception ex)
                                 {
                                     warningInfo.Error("BFV10预警信息生成失败", ex);
                                 }
@@ -302,7 +302,7 @@ namespace lorlatro.AutoManager
                                 UpdateLastExecTime(dataProvider_bfv10, rr["XMID"].ToString());
                                 return true;
                             }
-                            catch (WebException ex)
+                            catch (Exception ex)
                             {
                                 warningInfo.Error("BFV10预警信息批量插入失败", ex);
                                 return false;
@@ -374,7 +374,7 @@ namespace lorlatro.AutoManager
         {
             bool result = true;
 
-            string strSQL = @"select A.XMID,A.XMVER,A.XMMC,A.XMMS,A.XXMB,IA.CONNECTION CONA,A.SQLA,IA.DBTYPE DBTYPEA,IB.CONNECTION CONB,A.SQLB,IB.DBTYPE DBTYPEB,IC.CONNECTION CONC,IC.DBTYPE DBTYPEC,A.STATUS from BFCHECKDEF A LEFT JOIN BFDATASOURCEDEF IA ON A.cona=IA.id LEFT JOIN BFDATASOURCEDEF IB ON A.conb=IB.id LEFT JOIN BFDATASOURCEDEF IC ON A.conc=IC.id WHERE A.STATUS=1 AND A.LX=1 AND ((A.LAST_EXEC_TIME IS NULL) OR (A.LAST_EXEC_TIME + A.JGSJ / (24 * 3600) < " + SYSDATE(DataProvider) + "))";
+            string strSQL = @"select A.XMID,A.XMVER,A.XMMC,A.XMMS,A.XXMB,IA.CONNECTION CONA,A.SQLA,IA.DBTYPE DBTYPEA,IB.CONNECTION CONB,A.SQLB,IB.DBTYPE DBTYPEB,IC.CONNECTION CONC,IC.DBTYPE DBTYPEC,A.STATUS from BFCHECKDEF A LEFT JOIN BFDATASOURCEDEF IA ON A.cona=IA.id LEFT JOIN BFDATASOURCEDEF IB ON A.conb=IB.id LEFT JOIN BFDATASOURCEDEF IC ON A.conc=IC.id WHERE A.STATUS=1 AND A.LX=1 AND ((A.LAST_EXEC_TIME IS NULL) OR (" + (GetCurrentDbType(DataProvider) == DbType.MySql ? "ADDDATE(A.LAST_EXEC_TIME, INTERVAL A.JGSJ SECOND)" : "A.LAST_EXEC_TIME + A.JGSJ / (24 * 3600)") + " < " + SYSDATE(DataProvider) + "))";
             DataTable checkDataTable = DataProvider.ExecuteTable(strSQL);
             foreach (DataRow rr in checkDataTable.Rows)
             {
@@ -597,7 +597,7 @@ namespace lorlatro.AutoManager
             bool result = true;
             try
             {
-                string strSQL = "select A.XMID,A.XMVER,A.XMMC,A.XXMB,IA.CONNECTION CONA,A.SQLA,IA.DBTYPE DBTYPEA,IB.CONNECTION CONB,A.SQLB,IB.DBTYPE DBTYPEB,IC.CONNECTION CONC,IC.DBTYPE DBTYPEC,A.STATUS from BFCHECKDEF A LEFT JOIN BFDATASOURCEDEF IA ON A.cona=IA.id LEFT JOIN BFDATASOURCEDEF IB ON A.conb=IB.id LEFT JOIN BFDATASOURCEDEF IC ON A.conc=IC.id WHERE A.STATUS=1 AND A.LX=0 AND ((A.LAST_EXEC_TIME IS NULL) OR (A.LAST_EXEC_TIME + A.JGSJ / (24 * 3600) < " + SYSDATE(DataProvider) + "))";
+                string strSQL = "select A.XMID,A.XMVER,A.XMMC,A.XXMB,IA.CONNECTION CONA,A.SQLA,IA.DBTYPE DBTYPEA,IB.CONNECTION CONB,A.SQLB,IB.DBTYPE DBTYPEB,IC.CONNECTION CONC,IC.DBTYPE DBTYPEC,A.STATUS from BFCHECKDEF A LEFT JOIN BFDATASOURCEDEF IA ON A.cona=IA.id LEFT JOIN BFDATASOURCEDEF IB ON A.conb=IB.id LEFT JOIN BFDATASOURCEDEF IC ON A.conc=IC.id WHERE A.STATUS=1 AND A.LX=0 AND ((A.LAST_EXEC_TIME IS NULL) OR (" + (GetCurrentDbType(DataProvider) == DbType.MySql ? "ADDDATE(A.LAST_EXEC_TIME, INTERVAL A.JGSJ SECOND)" : "A.LAST_EXEC_TIME + A.JGSJ / (24 * 3600)") + " < " + SYSDATE(DataProvider) + "))";
                 DataTable checkDataTable = DataProvider.ExecuteTable(strSQL);
                 int timeOut = 10000;
 
@@ -686,7 +686,7 @@ namespace lorlatro.AutoManager
                                     );
                                 }
                             }
-                            catch (WebException ex)
+                            catch (Exception ex)
                             {
                                 warningInfo.Error("BFV10预警信息生成失败", ex);
                             }

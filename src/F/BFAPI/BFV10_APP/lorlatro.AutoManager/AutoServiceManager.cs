@@ -81,7 +81,7 @@ namespace lorlatro.AutoManager
 
                     if (!dict.ContainsKey(item.ID))
                     {
-                        string sqlTimes = "select A.XMID,NVL(A.MAX_EXEC_TIMES,1) TIMES from BFCHECKDEF A WHERE A.XMID=:XMID";
+                        string sqlTimes = "select A.XMID,COALESCE(A.MAX_EXEC_TIMES,1) TIMES from BFCHECKDEF A WHERE A.XMID=:XMID";
                         DataTable defaultTable = this.DataProvider.ExecuteTable(sqlTimes, new { XMID = item.ID });
                         if (defaultTable != null && defaultTable.Rows.Count > 0)
                             defaultTimes = int.Parse(defaultTable.Rows[0]["TIMES"].ToString());
@@ -149,7 +149,7 @@ namespace lorlatro.AutoManager
                             }
                         }
                     }
-                    catch (System.Net.WebException exp)
+                    catch (Exception exp)
                     {
                         warningInfo.Error("BFV10预警推送失败", exp);
                         lock (updateProcessInfoList)
@@ -465,7 +465,7 @@ namespace lorlatro.AutoManager
                                 WHERE
 	                                A.CHANNELID = C.ID
 	                                AND A.STATUS = 0
-	                                AND (SELECT NVL(B.MAX_EXEC_TIMES,1) FROM BFCHECKDEF B WHERE B.XMID=A.ID)>(SELECT COUNT(1) FROM BFV10_WARNING_LOG MM WHERE MM.LOG_CONTENT_MD5=A.LOG_CONTENT_MD5 AND MM.STATUS =1)
+	                                AND (SELECT IFNULL(B.MAX_EXEC_TIMES,1) FROM BFCHECKDEF B WHERE B.XMID=A.ID)>(SELECT COUNT(1) FROM BFV10_WARNING_LOG MM WHERE MM.LOG_CONTENT_MD5=A.LOG_CONTENT_MD5 AND MM.STATUS =1)
 	                                AND IFNULL(A.SENDTIME, SYSDATE())>= SYSDATE()";
 
                     #endregion
@@ -525,7 +525,7 @@ namespace lorlatro.AutoManager
             rMsg = string.Empty;
             string sql = @"select *
                       from BFV10_WARNING_DEF A
-                     WHERE A.STATUS = 1 AND ((A.LAST_EXEC_TIME IS NULL) OR (A.LAST_EXEC_TIME+A.JGSJ/(24*3600)<" + SYSDATE(dataProvider) + "))";
+                     WHERE A.STATUS = 1 AND ((A.LAST_EXEC_TIME IS NULL) OR (" + (GetCurrentDbType(dataProvider) == DbType.MySql ? "ADDDATE(A.LAST_EXEC_TIME, INTERVAL A.JGSJ SECOND)" : "A.LAST_EXEC_TIME+A.JGSJ/(24*3600)") + "<" + SYSDATE(dataProvider) + "))";
             DataTable dt = null;
 
             rMsg = string.Empty;
@@ -603,8 +603,8 @@ namespace lorlatro.AutoManager
 
                 dmlParameter.fieldValueInfoList.Add("ID1", idList1.ToArray());
                 dmlParameter.fieldValueInfoList.Add("LOG_CONTENT_MD51", logContentMD5List1.ToArray());
-                string sql = @"insert into BFV10_WARNING_LOG A (LOGID,ID,SYSID,DJSJ,LOG_CONTENT,LOG_CONTENT_MD5,CHANNELID,TEMPLATEID,SENDUSERS,STATUS) 
-                               SELECT :LOGID,:ID,:SYSID,:DJSJ,:LOG_CONTENT,:LOG_CONTENT_MD5,:CHANNELID,:TEMPLATEID,:SENDUSERS,:STATUS FROM DUAL WHERE  (SELECT NVL(B.MAX_EXEC_TIMES,1) FROM BFCHECKDEF B WHERE B.XMID=:ID1)>(SELECT COUNT(1) FROM BFV10_WARNING_LOG MM WHERE MM.LOG_CONTENT_MD5=:LOG_CONTENT_MD51)";
+                string sql = @"insert into BFV10_WARNING_LOG (LOGID,ID,SYSID,DJSJ,LOG_CONTENT,LOG_CONTENT_MD5,CHANNELID,TEMPLATEID,SENDUSERS,STATUS) 
+                               SELECT :LOGID,:ID,:SYSID,:DJSJ,:LOG_CONTENT,:LOG_CONTENT_MD5,:CHANNELID,:TEMPLATEID,:SENDUSERS,:STATUS FROM DUAL WHERE  (SELECT COALESCE(B.MAX_EXEC_TIMES,1) FROM BFCHECKDEF B WHERE B.XMID=:ID1)>(SELECT COUNT(1) FROM BFV10_WARNING_LOG MM WHERE MM.LOG_CONTENT_MD5=:LOG_CONTENT_MD51)";
 
                 if (objList.Count > 0)
                 {

@@ -726,6 +726,7 @@ namespace lorlatro.AutoManager
                 {
                     for (int i = 0; i < fdb.Rows.Count; i++)
                     {
+                        bool synced = true;
                         for (int n = 0; n < rytb.Rows.Count; n++)
                         {
                             //--删除数据，然后新增
@@ -778,11 +779,15 @@ namespace lorlatro.AutoManager
                                 warningInfo.Info("调用CRM接口处理结果", pagestr);
                                 JObject j = JObject.Parse(pagestr);
                                 warningInfo.Info("调用CRM接口处理结果", j);
+                                synced = synced && (string)j["RetCode"] == "0" && (string)j["SubRetCode"] == "0";
                             }
+                            else
+                                synced = false;
                         }
                         //3.修改状态
                         string sql2 = " UPDATE BFPUB10.FDDEF SET ADDBJ=2 WHERE FDBH=" + fdb.Rows[i]["FDBH"].ToString();
-                        DataProvider.ExecuteNonQuery(sql2);
+                        if (synced)
+                            DataProvider.ExecuteNonQuery(sql2);
                     }
                 }
 

@@ -30,26 +30,26 @@ namespace lorlatro.AutoManager
             sqlStr = " select B.* from ZS_SPLCBZ A,ZS_SPHQGW B where A.ID=B.ID and A.LCLX='0'";
             if (!string.IsNullOrEmpty(jlbh))
             {
-                sqlStr = sqlStr + " and A.JLBH = " + jlbh;
+                sqlStr = sqlStr + " and A.JLBH = :JLBH";
             }
             if (!string.IsNullOrEmpty(msgid))
             {
-                sqlStr = sqlStr + " and A.MSGID = " + msgid;
+                sqlStr = sqlStr + " and A.MSGID = :MSGID";
             }
-            dataTable = this.DataProvider.ExecuteTable(sqlStr);
+            dataTable = this.DataProvider.ExecuteTable(sqlStr, new { JLBH = jlbh, MSGID = msgid });
             if (dataTable != null && dataTable.Rows.Count > 0)
                 return dataTable;
 
             sqlStr = " SELECT 0 SPGWID FROM ZS_SPLCBZ A WHERE A.LCLX='0' AND NVL(A.SPGWID,0)=0 ";
             if (!string.IsNullOrEmpty(jlbh))
             {
-                sqlStr = sqlStr + " and A.JLBH = " + jlbh;
+                sqlStr = sqlStr + " and A.JLBH = :JLBH";
             }
             if (!string.IsNullOrEmpty(msgid))
             {
-                sqlStr = sqlStr + " and A.MSGID = " + msgid;
+                sqlStr = sqlStr + " and A.MSGID = :MSGID";
             }
-            return this.DataProvider.ExecuteTable(sqlStr);
+            return this.DataProvider.ExecuteTable(sqlStr, new { JLBH = jlbh, MSGID = msgid });
         }
 
         /// <summary>
@@ -64,17 +64,17 @@ namespace lorlatro.AutoManager
             sqlStr = " select B.* from ZS_SPLCBZ A,ZS_SPHQGWITEM B where A.ID=B.ID and A.LCLX='0'";
             if (!string.IsNullOrEmpty(jlbh))
             {
-                sqlStr = sqlStr + " and A.JLBH = " + jlbh;
+                sqlStr = sqlStr + " and A.JLBH = :JLBH";
             }
             if (!string.IsNullOrEmpty(msgid))
             {
-                sqlStr = sqlStr + " and A.MSGID = " + msgid;
+                sqlStr = sqlStr + " and A.MSGID = :MSGID";
             }
             if (!string.IsNullOrEmpty(djjlbh))
             {
-                sqlStr = sqlStr + " and B.JLBH=" + djjlbh;
+                sqlStr = sqlStr + " and B.JLBH=:DJJLBH";
             }
-            return this.DataProvider.ExecuteTable(sqlStr);
+            return this.DataProvider.ExecuteTable(sqlStr, new { JLBH = jlbh, MSGID = msgid, DJJLBH = djjlbh });
         }
 
         /// <summary>
@@ -91,30 +91,30 @@ namespace lorlatro.AutoManager
             string sqlStr = "select SPR,SPGWID from ZS_DJSPITEM  where WCBJ IN (1,3) AND QXR IS  NULL ";
             if (!string.IsNullOrEmpty(jlbh))
             {
-                sqlStr = sqlStr + " and JLBH = " + jlbh;
+                sqlStr = sqlStr + " and JLBH = :JLBH";
             }
             if (!string.IsNullOrEmpty(id))
             {
-                sqlStr = sqlStr + " and ID = " + id;
+                sqlStr = sqlStr + " and ID = :ID";
             }
             if (!string.IsNullOrEmpty(gwid))
             {
-                sqlStr = sqlStr + " and SPGWID = " + gwid;
+                sqlStr = sqlStr + " and SPGWID = :SPGWID";
             }
             if (!string.IsNullOrEmpty(dm))
             {
-                sqlStr = sqlStr + " and DM = " + dm;
+                sqlStr = sqlStr + " and DM = :DM";
             }
             if (!string.IsNullOrEmpty(sbid))
             {
-                sqlStr = sqlStr + " and SBID = " + sbid;
+                sqlStr = sqlStr + " and SBID = :SBID";
             }
             if (!string.IsNullOrEmpty(msgid))
             {
-                sqlStr = sqlStr + " and MSGID = " + msgid;
+                sqlStr = sqlStr + " and MSGID = :MSGID";
             }
-            sqlStr = sqlStr + " AND SEQUE>(SELECT MAX(SEQUE) FROM ZS_DJSPITEM WHERE SPJG=-1 AND JLBH=" + jlbh + " AND MSGID=" +msgid+ ")";
-            return this.DataProvider.ExecuteTable(sqlStr);
+            sqlStr = sqlStr + " AND SEQUE>(SELECT MAX(SEQUE) FROM ZS_DJSPITEM WHERE SPJG=-1 AND JLBH=:JLBH AND MSGID=:MSGID)";
+            return this.DataProvider.ExecuteTable(sqlStr, new { JLBH = jlbh, ID = id, SPGWID = gwid, DM = dm, SBID = sbid, MSGID = msgid });
         }
 
         /// <summary>
@@ -169,7 +169,7 @@ namespace lorlatro.AutoManager
                                         del_dt = Gettjsql(jlbh, dt.Rows[i]["TJSQL"].ToString(), person_id);
                                         if (del_dt == null)
                                         {
-                                            dt.Rows[i].Delete();
+                                            dt.Rows.RemoveAt(i);
                                             i--;
                                             iCount--;
                                         }
@@ -177,7 +177,7 @@ namespace lorlatro.AutoManager
                                         {
                                             if (del_dt.Rows.Count == 0)
                                             {
-                                                dt.Rows[i].Delete();
+                                                dt.Rows.RemoveAt(i);
                                                 i--;
                                                 iCount--;
                                             }
@@ -222,7 +222,7 @@ namespace lorlatro.AutoManager
                                         del_dt = Gettjsql(jlbh, dt.Rows[i]["TJSQL"].ToString(), person_id);
                                         if (del_dt == null)
                                         {
-                                            dt.Rows[i].Delete();
+                                            dt.Rows.RemoveAt(i);
                                             i--;
                                             iCount--;
                                         }
@@ -230,7 +230,7 @@ namespace lorlatro.AutoManager
                                         {
                                             if (del_dt.Rows.Count == 0)
                                             {
-                                                dt.Rows[i].Delete();
+                                                dt.Rows.RemoveAt(i);
                                                 i--;
                                                 iCount--;
                                             }
@@ -287,7 +287,7 @@ namespace lorlatro.AutoManager
                                             del_dt = Gettjsql(jlbh, dt.Rows[i]["TJSQL"].ToString(), person_id);
                                             if (del_dt == null)
                                             {
-                                                dt.Rows[i].Delete();
+                                                dt.Rows.RemoveAt(i);
                                                 i--;
                                                 iCount--;
                                             }
@@ -295,7 +295,7 @@ namespace lorlatro.AutoManager
                                             {
                                                 if (del_dt.Rows.Count == 0)
                                                 {
-                                                    dt.Rows[i].Delete();
+                                                    dt.Rows.RemoveAt(i);
                                                     i--;
                                                     iCount--;
                                                 }
@@ -316,8 +316,8 @@ namespace lorlatro.AutoManager
         public bool IsExistsDJSPHQGW(string id, string jlbh)
         {
             bool IsExists = false;
-            string sql = "select * from ZS_SPHQGWITEM WHERE ID="+id+" AND JLBH="+jlbh;
-            DataTable dt = this.DataProvider.ExecuteTable(sql);
+            string sql = "select * from ZS_SPHQGWITEM WHERE ID=:ID AND JLBH=:JLBH";
+            DataTable dt = this.DataProvider.ExecuteTable(sql, new { ID = id, JLBH = jlbh });
             if (dt != null && dt.Rows.Count > 0)
                 IsExists = true;
             return IsExists;
@@ -342,16 +342,16 @@ namespace lorlatro.AutoManager
                 {
                     if (IsExistsDJSPHQGW(id,jlbh))
                     {
-                        sqlStr = sqlStr + "   and exists (select 1 from ZS_SPHQGWITEM S where R.GWID=S.SPGWID and S.ID=" + id +" AND S.JLBH="+jlbh+") ";
+                        sqlStr = sqlStr + "   and exists (select 1 from ZS_SPHQGWITEM S where R.GWID=S.SPGWID and S.ID=:ID AND S.JLBH=:JLBH) ";
                     }
                     else
                     {
-                        sqlStr = sqlStr + "   and exists (select 1 from ZS_SPHQGW S where R.GWID=S.SPGWID and S.ID=" + id + ") ";
+                        sqlStr = sqlStr + "   and exists (select 1 from ZS_SPHQGW S where R.GWID=S.SPGWID and S.ID=:ID) ";
                     }
                 }
                 else
                 {
-                    sqlStr = sqlStr + "   and exists (select 1 from ZS_SPLCBZ S where R.GWID=S.SPGWID and S.ID=" + id + ") ";
+                    sqlStr = sqlStr + "   and exists (select 1 from ZS_SPLCBZ S where R.GWID=S.SPGWID and S.ID=:ID) ";
                 }
 
                 
@@ -359,11 +359,11 @@ namespace lorlatro.AutoManager
 
             if (!string.IsNullOrEmpty(person_id) && person_id != "-1")
             {
-                sqlStr = sqlStr + "   and R.PERSON_ID=" + person_id;
+                sqlStr = sqlStr + "   and R.PERSON_ID=:PERSON_ID";
             }
 
             sqlStr += " order by R.GWID ";
-            return this.DataProvider.ExecuteTable(sqlStr);
+            return this.DataProvider.ExecuteTable(sqlStr, new { ID = id, JLBH = jlbh, PERSON_ID = person_id });
 
         }
 
@@ -382,18 +382,18 @@ namespace lorlatro.AutoManager
 
             if (!string.IsNullOrEmpty(jlbh))
             {
-                sqlStr = sqlStr + " and M.JLBH= " + jlbh;
+                sqlStr = sqlStr + " and M.JLBH= :JLBH";
             }
             if (!string.IsNullOrEmpty(msgid))
             {
-                sqlStr = sqlStr + " and S.MSGID = " + msgid;
+                sqlStr = sqlStr + " and S.MSGID = :MSGID";
             }
             sqlStr += " order by SEQUE desc ";
             if (string.IsNullOrEmpty(jlbh) || string.IsNullOrEmpty(msgid))
             {
                 return null;
             }
-            return this.DataProvider.ExecuteTable(sqlStr);
+            return this.DataProvider.ExecuteTable(sqlStr, new { JLBH = jlbh, MSGID = msgid });
         }
 
         /// <summary>
@@ -407,17 +407,17 @@ namespace lorlatro.AutoManager
             string sqlStr = " select * from ZS_SPLCBZ where LCLX='0' ";
             if (!string.IsNullOrEmpty(jlbh))
             {
-                sqlStr = sqlStr + " and JLBH = " + jlbh;
+                sqlStr = sqlStr + " and JLBH = :JLBH";
             }
             if (!string.IsNullOrEmpty(msgid))
             {
-                sqlStr = sqlStr + " and MSGID = " + msgid;
+                sqlStr = sqlStr + " and MSGID = :MSGID";
             }
             if (string.IsNullOrEmpty(jlbh) || string.IsNullOrEmpty(msgid))
             {
                 return null;
             }
-            return this.DataProvider.ExecuteTable(sqlStr);
+            return this.DataProvider.ExecuteTable(sqlStr, new { JLBH = jlbh, MSGID = msgid });
         }
 
         /// <summary>
@@ -441,10 +441,10 @@ namespace lorlatro.AutoManager
             sqlStr += "  where T.JGID = B.ID ";
             if (!string.IsNullOrEmpty(id))
             {
-                sqlStr = sqlStr + "   and T.ID = " + id;
+                sqlStr = sqlStr + "   and T.ID = :ID";
             }
             sqlStr += " order by T.TJZT DESC ";
-            return this.DataProvider.ExecuteTable(sqlStr);
+            return this.DataProvider.ExecuteTable(sqlStr, new { ID = id });
         }
 
         /// <summary>
@@ -457,14 +457,9 @@ namespace lorlatro.AutoManager
         {
             if (!string.IsNullOrEmpty(tjsql) && !string.IsNullOrEmpty(jlbh))
             {
-                string resultsql = tjsql.ToUpper().Replace(":JLBH", jlbh);
-
-                if (!string.IsNullOrEmpty(personid))
-                {
-                    resultsql = resultsql.Replace(":PERSONID", personid);
-                }
+                string resultsql = tjsql.ToUpper();
                 resultsql = resultsql.Replace("&LT;", "<").Replace("&GT;", ">");
-                return this.DataProvider.ExecuteTable(resultsql);
+                return this.DataProvider.ExecuteTable(resultsql, new { JLBH = jlbh, PERSONID = personid });
             }
             else
             {
@@ -482,13 +477,13 @@ namespace lorlatro.AutoManager
             string sqlStr = "select JLBH from ZS_SPLCDY where STATUS=1 ";
             if (!string.IsNullOrEmpty(msgid))
             {
-                sqlStr = sqlStr + " and MSGID = " + msgid;
+                sqlStr = sqlStr + " and MSGID = :MSGID";
             }
             else
             {
                 return null;
             }
-            return this.DataProvider.ExecuteTable(sqlStr);
+            return this.DataProvider.ExecuteTable(sqlStr, new { MSGID = msgid });
         }
 
         public static bool S_AutoCheckNew(ref string rMsg)
