@@ -514,6 +514,15 @@ namespace lorlatro.AutoManager
             return "SYSDATE"+days.ToString();
         }
 
+        public string AddSeconds(IDataProvider dataProvider, string date, string seconds)
+        {
+            if (GetCurrentDbType(dataProvider) == DbType.MySql)
+            {
+                return "ADDDATE(" + date + ", INTERVAL " + seconds + " SECOND)";
+            }
+            return date + " + " + seconds + " / (24 * 3600)";
+        }
+
         public DbType GetCurrentDbType(IDataProvider dataProvider)
         {
             string type = dataProvider.GetType().Name;

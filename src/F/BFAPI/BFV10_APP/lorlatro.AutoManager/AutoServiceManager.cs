@@ -525,7 +525,7 @@ namespace lorlatro.AutoManager
             rMsg = string.Empty;
             string sql = @"select *
                       from BFV10_WARNING_DEF A
-                     WHERE A.STATUS = 1 AND ((A.LAST_EXEC_TIME IS NULL) OR (" + (GetCurrentDbType(dataProvider) == DbType.MySql ? "ADDDATE(A.LAST_EXEC_TIME, INTERVAL A.JGSJ SECOND)" : "A.LAST_EXEC_TIME+A.JGSJ/(24*3600)") + "<" + SYSDATE(dataProvider) + "))";
+                     WHERE A.STATUS = 1 AND ((A.LAST_EXEC_TIME IS NULL) OR (" + AddSeconds(dataProvider, "A.LAST_EXEC_TIME", "A.JGSJ") + "<" + SYSDATE(dataProvider) + "))";
             DataTable dt = null;
 
             rMsg = string.Empty;
