@@ -31,7 +31,7 @@ namespace lorlatro.AutoManager
         public bool AutoGetBmList(ref string rMsg)
         {
             string ititUrlok = string.Empty;
-            string Url_atfourQueryDepartment = string.Empty;
+            string Url_4AQueryDepartment = string.Empty;
             string authKey = string.Empty;
             string result = string.Empty;
             try
@@ -45,7 +45,7 @@ namespace lorlatro.AutoManager
                     DataTable dt = GetBfsysAppSInfoList(bFSYS_APPSInfo);
                     if (dt!=null && dt.Rows.Count>0)
                     {
-                        Url_atfourQueryDepartment = dt.Rows[0]["APPURL"].ToString();
+                        Url_4AQueryDepartment = dt.Rows[0]["APPURL"].ToString();
                         authKey = dt.Rows[0]["APPKEY"].ToString();
                     }
 
@@ -53,12 +53,12 @@ namespace lorlatro.AutoManager
                     {
                         withRootDepartment = authKey
                     };
-                    result = HttpPost(Url_atfourQueryDepartment, dicParameter, "Bearer " + accessToken);
+                    result = HttpPost(Url_4AQueryDepartment, dicParameter, "Bearer " + accessToken);
                     BMResponse_4A sp = JsonConvert.DeserializeObject<BMResponse_4A>(result);
                     warningInfo.Error("获取4A平台组织数据", sp);
                     if (sp.code == "1000")
                     {
-                        Save4ABminfo(sp.data, Url_atfourQueryDepartment, accessToken, authKey);
+                        Save4ABminfo(sp.data, Url_4AQueryDepartment, accessToken, authKey);
                         return true;
                     }
                     else
@@ -93,17 +93,17 @@ namespace lorlatro.AutoManager
                 var bm = (IMP_BMInfo)dao.SelectObject(new IMP_BMInfo { DEPNUM = item.depNum });
                 if (bm == null)
                 {
-                    IMP_BMInfo Bm = new IMP_BMInfo();
-                    Bm.NAME = item.name;
-                    Bm.DEPNUM = item.depNum;
-                    Bm.PARENTNUM = item.parentNum;
-                    Bm.PARENTNUMS = item.parentNums;
-                    Bm.STATUS = item.status;
-                    Bm.ATTRS = Newtonsoft.Json.JsonConvert.SerializeObject(item.attrs);
-                    Bm.SORT = item.sort;
-                    Bm.DJSJ = DateTime.Now.ToString();
-                    Bm.CLBJ = "0";
-                    dao.Insert(Bm);
+                    IMP_BMInfo newBm = new IMP_BMInfo();
+                    newBm.NAME = item.name;
+                    newBm.DEPNUM = item.depNum;
+                    newBm.PARENTNUM = item.parentNum;
+                    newBm.PARENTNUMS = item.parentNums;
+                    newBm.STATUS = item.status;
+                    newBm.ATTRS = Newtonsoft.Json.JsonConvert.SerializeObject(item.attrs);
+                    newBm.SORT = item.sort;
+                    newBm.DJSJ = DateTime.Now.ToString();
+                    newBm.CLBJ = "0";
+                    dao.Insert(newBm);
 
                 }
                 else
@@ -284,8 +284,8 @@ namespace lorlatro.AutoManager
         {
             try
             {
-                AutoServiceManager am = new AutoServiceManager();
-                return am.AutoGetUserList(ref rMsg);
+                AutoServiceManager autoServiceManager = new AutoServiceManager();
+                return autoServiceManager.AutoGetUserList(ref rMsg);
             }
             catch (Exception ex)
             {
@@ -301,7 +301,7 @@ namespace lorlatro.AutoManager
         public bool AutoGetUserList(ref string rMsg)
         {
             string ititUrlok = string.Empty;
-            string Url_atfourQueryDepartment = string.Empty;
+            string Url_4AQueryUser = string.Empty;
             string authKey = string.Empty;
             string result = string.Empty;
             try
@@ -315,7 +315,7 @@ namespace lorlatro.AutoManager
                     DataTable dt = GetBfsysAppSInfoList(bFSYS_APPSInfo);
                     if (dt != null && dt.Rows.Count > 0)
                     {
-                        Url_atfourQueryDepartment = dt.Rows[0]["APPURL"].ToString();
+                        Url_4AQueryUser = dt.Rows[0]["APPURL"].ToString();
                         authKey = dt.Rows[0]["APPKEY"].ToString();
                     }
 
@@ -323,12 +323,12 @@ namespace lorlatro.AutoManager
                     {
                         withRootDepartment = authKey
                     };
-                    result = HttpPost(Url_atfourQueryDepartment, dicParameter, "Bearer " + accessToken);
+                    result = HttpPost(Url_4AQueryUser, dicParameter, "Bearer " + accessToken);
                     USERResponse_4A sp = JsonConvert.DeserializeObject<USERResponse_4A>(result);
                     warningInfo.Error("获取4A平台用户数据", sp.code, sp.msg);
                     if (sp.code == "1000")
                     {
-                        Save4AUserinfo(sp.data, Url_atfourQueryDepartment, accessToken, authKey);
+                        Save4AUserinfo(sp.data, Url_4AQueryUser, accessToken, authKey);
                         return true;
                     }
                     else
@@ -363,19 +363,19 @@ namespace lorlatro.AutoManager
                 var user = (IMP_RYXXInfo)dao.SelectObject(new IMP_RYXXInfo { PRINCIPALID = item.principalId});
                 if (user == null)
                 {
-                    IMP_RYXXInfo User = new IMP_RYXXInfo();
-                    User.PRINCIPALID = item.principalId;
-                    User.SORT = item.sort;
-                    User.PASSWORD = item.password;
-                    User.STATUS = item.status;
-                    User.USER_NAME = item.attributes.realName;
-                    User.DEPTNUMS = item.attributes.deptNums;
-                    User.SJHM = item.attributes.phone;
-                    User.EMAIL = item.attributes.email;
-                    User.DJSJ = DateTime.Now.ToString();
-                    User.DEPTNUM =  item.deptNums[0];
-                    User.CLBJ = "0";
-                    dao.Insert(User);
+                    IMP_RYXXInfo newUser = new IMP_RYXXInfo();
+                    newUser.PRINCIPALID = item.principalId;
+                    newUser.SORT = item.sort;
+                    newUser.PASSWORD = item.password;
+                    newUser.STATUS = item.status;
+                    newUser.USER_NAME = item.attributes.realName;
+                    newUser.DEPTNUMS = item.attributes.deptNums;
+                    newUser.SJHM = item.attributes.phone;
+                    newUser.EMAIL = item.attributes.email;
+                    newUser.DJSJ = DateTime.Now.ToString();
+                    newUser.DEPTNUM =  item.deptNums[0];
+                    newUser.CLBJ = "0";
+                    dao.Insert(newUser);
 
                 }
                 else

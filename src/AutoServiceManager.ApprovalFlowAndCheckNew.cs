@@ -581,7 +581,7 @@ namespace lorlatro.AutoManager
                                 {
                                     string sendSql = "select A.XMID,A.CHANNELID,A.TEMPLATEID,A.SENDUSERS,A.SENDUSERSQL,B.CONNECTION,B.DBTYPE from BFCHECKDEFITEM A LEFT JOIN BFDATASOURCEDEF B ON B.ID=A.SENDUSERCON WHERE A.XMID=" + dr["XMID"].ToString();
                                     DataTable sendList = this.DataProvider.ExecuteTable(sendSql);
-                                    string GUID = string.Empty;
+                                    string logContentMd5 = string.Empty;
 
                                     WebClient wc_erp = new WebClient();
                                     wc_erp.Headers.Add("Content-Type", "application/json");
@@ -610,7 +610,7 @@ namespace lorlatro.AutoManager
                                                 foreach (DataRow drs in dtsend.Rows)
                                                 {
                                                     string sendUser = drs[0].ToString();
-                                                    GUID = Security.GetMD5(drsend["XMID"].ToString() + sendUser + Content, "utf-8");
+                                                    logContentMd5 = Security.GetMD5(drsend["XMID"].ToString() + sendUser + Content, "utf-8");
                                                     InitWaringLog(this.DataProvider, new BFV10_WARNING_LOGInfo()
                                                     {
                                                         LOGID = GenerateTimestampId(),
@@ -618,7 +618,7 @@ namespace lorlatro.AutoManager
                                                         SYSID = "0",
                                                         DJSJ = System.DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"),
                                                         LOG_CONTENT = Content,
-                                                        LOG_CONTENT_MD5 = GUID,
+                                                        LOG_CONTENT_MD5 = logContentMd5,
                                                         CHANNELID = drsend["CHANNELID"].ToString(),
                                                         TEMPLATEID = drsend["TEMPLATEID"].ToString(),
                                                         SENDUSERS = sendUser,
@@ -633,7 +633,7 @@ namespace lorlatro.AutoManager
                                             if (!string.IsNullOrEmpty(drsend["SENDUSERS"].ToString()))
                                             {
                                                 string sendUser = drsend["SENDUSERS"].ToString();
-                                                GUID = Security.GetMD5(drsend["XMID"].ToString() + sendUser + Content, "utf-8");
+                                                logContentMd5 = Security.GetMD5(drsend["XMID"].ToString() + sendUser + Content, "utf-8");
                                                 InitWaringLog(this.DataProvider, new BFV10_WARNING_LOGInfo()
                                                 {
                                                     LOGID = GenerateTimestampId(),
@@ -641,7 +641,7 @@ namespace lorlatro.AutoManager
                                                     SYSID = "0",
                                                     DJSJ = System.DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"),
                                                     LOG_CONTENT = Content,
-                                                    LOG_CONTENT_MD5 = GUID,
+                                                    LOG_CONTENT_MD5 = logContentMd5,
                                                     CHANNELID = drsend["CHANNELID"].ToString(),
                                                     TEMPLATEID = drsend["TEMPLATEID"].ToString(),
                                                     SENDUSERS = sendUser,

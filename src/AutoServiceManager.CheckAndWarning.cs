@@ -359,8 +359,8 @@ namespace lorlatro.AutoManager
         {
             try
             {
-                AutoServiceManager asm = new AutoServiceManager();
-                return asm.AutoCheck(ref rMsg);
+                AutoServiceManager autoServiceManager = new AutoServiceManager();
+                return autoServiceManager.AutoCheck(ref rMsg);
             }
             catch (Exception ex)
             {
@@ -439,9 +439,9 @@ namespace lorlatro.AutoManager
 
                         foreach (DataRow drA in dtA.Rows)
                         {
-                            string fdfh = "-1";
+                            string fdbh = "-1";
                             if (dtA.Columns.Contains("FDBH"))
-                                fdfh = drA["FDBH"].ToString();
+                                fdbh = drA["FDBH"].ToString();
 
                             string ghdw = "-1";
                             if (dtA.Columns.Contains("GHDW"))
@@ -461,9 +461,9 @@ namespace lorlatro.AutoManager
 
                             string dataA = drA[dc.ColumnName].ToString();
 
-                            string fdfhEx = "";
+                            string fdbhEx = "";
                             if (dtB.Columns.Contains("FDBH"))
-                                fdfhEx = " AND FDBH='" + EscapeSqlText(fdfh) + "'";
+                                fdbhEx = " AND FDBH='" + EscapeSqlText(fdbh) + "'";
 
                             string ghdwEx = "";
                             if (dtB.Columns.Contains("GHDW"))
@@ -479,7 +479,7 @@ namespace lorlatro.AutoManager
 
                             //验证
                             DataRow[] drBs =
-                                dtB.Select("1=1 " + rqEx + fdfhEx + ghdwEx + groupEx);
+                                dtB.Select("1=1 " + rqEx + fdbhEx + ghdwEx + groupEx);
                             string dataB = "";
                             if (drBs.Length != 0)
                             {
@@ -552,7 +552,7 @@ namespace lorlatro.AutoManager
                             int maxInx = 1;
                             if (dtMaxInx != null && dtMaxInx.Rows.Count > 0) maxInx = Convert.ToInt32(dtMaxInx.Rows[0][0].ToString()) + 1;
                             string insert = "INSERT INTO BFDATACHECK(RQ,INX,XMID,FDBH,GHDW,DATAA,DATAB,STATUS,NAME,EXECTIME,GROUPNAME,GROUPTITLE) VALUES(";
-                            insert = insert + "TO_DATE('" + EscapeSqlText(rq) + "','YYYY-MM-DD')," + maxInx.ToString() + "," + rr["XMID"].ToString() + ",'" + EscapeSqlText(fdfh) + "','" + EscapeSqlText(ghdw) + "'";
+                            insert = insert + "TO_DATE('" + EscapeSqlText(rq) + "','YYYY-MM-DD')," + maxInx.ToString() + "," + rr["XMID"].ToString() + ",'" + EscapeSqlText(fdbh) + "','" + EscapeSqlText(ghdw) + "'";
                             insert = insert + ",'" + EscapeSqlText(dataA) + "','" + EscapeSqlText(dataB) + "'," + status + ",'" + EscapeSqlText(dc.ColumnName) + "'," + SYSDATE(dataProviderC) + ",'" + EscapeSqlText(groupName) + "','" + EscapeSqlText(groupInfo) + "')";
                             dataProviderC.ExecuteNonQuery(insert, null);
 
@@ -580,8 +580,8 @@ namespace lorlatro.AutoManager
         {
             try
             {
-                AutoServiceManager asm = new AutoServiceManager();
-                return asm.WarningMessage(ref rMsg);
+                AutoServiceManager autoServiceManager = new AutoServiceManager();
+                return autoServiceManager.WarningMessage(ref rMsg);
             }
             catch (Exception ex)
             {
@@ -717,8 +717,8 @@ namespace lorlatro.AutoManager
             DateTime start = DateTime.Now;
             try
             {
-                AutoServiceManager bte = new AutoServiceManager();
-                bool result = bte._AutoSendBfv10WarningLogMessage(ref rMsg);
+                AutoServiceManager autoServiceManager = new AutoServiceManager();
+                bool result = autoServiceManager._AutoSendBfv10WarningLogMessage(ref rMsg);
 
                 double diff = (DateTime.Now - start).TotalMilliseconds;
                 bfLog.Info("BFV10预警推送执行时间", diff, rMsg);

@@ -16,8 +16,8 @@ namespace lorlatro.AutoManager
         { 
             try
             {
-                AutoServiceManager a = new AutoServiceManager();
-                return a.AutoSHDDHZR(ref rmsg);
+                AutoServiceManager autoServiceManager = new AutoServiceManager();
+                return autoServiceManager.AutoSHDDHZR(ref rmsg);
             }
             catch (Exception e)
             {
@@ -86,8 +86,8 @@ namespace lorlatro.AutoManager
             DateTime dtStart = DateTime.Now;
             try
             {
-                AutoServiceManager rmm = new AutoServiceManager();
-                var ret = rmm._AutoProcessSPLCService(ref rMsg);
+                AutoServiceManager autoServiceManager = new AutoServiceManager();
+                var ret = autoServiceManager._AutoProcessSPLCService(ref rMsg);
                 double dtmsUsed = (DateTime.Now - dtStart).TotalMilliseconds;
                 bfLog.Info("BFV10自动调用审批流程服务执行时间", dtmsUsed, rMsg);
                 return ret;

@@ -56,8 +56,8 @@ namespace lorlatro.AutoManager
         {
             try
             {
-                AutoServiceManager fd = new AutoServiceManager();
-                return fd.AutoGetWeChatDepartmentList(ref rMsg);
+                AutoServiceManager autoServiceManager = new AutoServiceManager();
+                return autoServiceManager.AutoGetWeChatDepartmentList(ref rMsg);
             }
             catch (Exception ex)
             {
@@ -378,8 +378,8 @@ namespace lorlatro.AutoManager
         {
             try
             {
-                AutoServiceManager fd = new AutoServiceManager();
-                return fd.AutoGetBMList_ZALVEVO(ref rMsg);
+                AutoServiceManager autoServiceManager = new AutoServiceManager();
+                return autoServiceManager.AutoGetBMList_ZALVEVO(ref rMsg);
             }
             catch (Exception ex)
             {
@@ -411,8 +411,8 @@ namespace lorlatro.AutoManager
         {
             AutoServiceManager fba = new AutoServiceManager();
             string url = System.Configuration.ConfigurationManager.AppSettings["SZCZSJUrl"];
-            string nowDate = GetMD5("&t=TIME", "UTF-8");
-            url = url + "/CoprationList?sign=" + nowDate + "&t=TIME";
+            string sign = GetMD5("&t=TIME", "UTF-8");
+            url = url + "/CoprationList?sign=" + sign + "&t=TIME";
             string args = "{\"code\":\"\",\"name\":\"\"}";
             string pagestr = string.Empty;
             try
@@ -491,8 +491,8 @@ namespace lorlatro.AutoManager
         {
             try
             {
-                AutoServiceManager fdm = new AutoServiceManager();
-                return fdm.AutoGetUserList_ZALVEVO(ref rMsg);
+                AutoServiceManager autoServiceManager = new AutoServiceManager();
+                return autoServiceManager.AutoGetUserList_ZALVEVO(ref rMsg);
             }
             catch (Exception ex)
             {
@@ -514,8 +514,8 @@ namespace lorlatro.AutoManager
             {
                 AutoServiceManager fdm = new AutoServiceManager();
                 string url = System.Configuration.ConfigurationManager.AppSettings["SZCZSJUrl"];  //请求url
-                string nowDate = GetMD5("&t=TIME", "UTF-8");
-                url = url + "/GetStaff?sign=" + nowDate + "&t=TIME";
+                string sign = GetMD5("&t=TIME", "UTF-8");
+                url = url + "/GetStaff?sign=" + sign + "&t=TIME";
                 args = "{\"idno\":\"\",\"name\":\"\"}";
                 pagestr = pagestr = PostRequestData(url, args);
                 warningInfo.Error("获取人员信息数据", pagestr);
@@ -646,8 +646,8 @@ namespace lorlatro.AutoManager
         {
             try
             {
-                AutoServiceManager fdm = new AutoServiceManager();
-                return fdm.AutoXTCZYJY(ref rMsg);
+                AutoServiceManager autoServiceManager = new AutoServiceManager();
+                return autoServiceManager.AutoXTCZYJY(ref rMsg);
             }
             catch (Exception ex)
             {
@@ -692,8 +692,8 @@ namespace lorlatro.AutoManager
         {
             try
             {
-                AutoServiceManager fdm = new AutoServiceManager();
-                return fdm.AutoSaveCzyFdqx(ref rMsg);
+                AutoServiceManager autoServiceManager = new AutoServiceManager();
+                return autoServiceManager.AutoSaveCzyFdqx(ref rMsg);
             }
             catch (Exception ex)
             {
@@ -928,7 +928,7 @@ namespace lorlatro.AutoManager
         }
         #endregion
 
-        #region 获取手役部门列表
+        #region 获取4A部门列表
         /// <summary>
         /// 自动根据各门店扩展参数获取企业微信制定得部门列表数据
         /// </summary>
@@ -938,8 +938,8 @@ namespace lorlatro.AutoManager
         {
             try
             {
-                AutoServiceManager fd = new AutoServiceManager();
-                return fd.AutoGetBmList(ref rMsg);
+                AutoServiceManager autoServiceManager = new AutoServiceManager();
+                return autoServiceManager.AutoGetBmList(ref rMsg);
             }
             catch (Exception ex)
             {

@@ -97,8 +97,8 @@ namespace lorlatro.AutoManager
         {
             try
             {
-                AutoServiceManager mlimsDataManager = new AutoServiceManager();
-                return mlimsDataManager.AutoGetQyWeixinUserinfo(ref rMsg);
+                AutoServiceManager autoServiceManager = new AutoServiceManager();
+                return autoServiceManager.AutoGetQyWeixinUserinfo(ref rMsg);
             }
             catch (Exception ex)
             {

@@ -53,7 +53,7 @@ namespace lorlatro.AutoManager
                     return true;
                 }
 
-                List<BFV10_WARNING_LOGExtInfo> objWaringInfo1 = objWaringInfo.GroupBy(o => new { o.LOG_CONTENT_MD5 }).Select(
+                List<BFV10_WARNING_LOGExtInfo> objWaringInfoByMd5 = objWaringInfo.GroupBy(o => new { o.LOG_CONTENT_MD5 }).Select(
                         g => new BFV10_WARNING_LOGExtInfo()
                         {
                             LOG_CONTENT_MD5 = g.Key.LOG_CONTENT_MD5,
@@ -70,12 +70,12 @@ namespace lorlatro.AutoManager
                         }).ToList();
                 IDataProvider dataProvider = this.DataProvider;
 
-                this.warningInfo.Error("BFV10预警推送数据", objWaringInfo1);
+                this.warningInfo.Error("BFV10预警推送数据", objWaringInfoByMd5);
                 Dictionary<string, int> dict = new Dictionary<string, int>();
 
                 List<BFV10_WARNING_LOGInfo> updateProcessInfoList = new List<BFV10_WARNING_LOGInfo>();
                 int defaultTimes = 1;
-                foreach (BFV10_WARNING_LOGExtInfo item in objWaringInfo1)
+                foreach (BFV10_WARNING_LOGExtInfo item in objWaringInfoByMd5)
                 {
                     updateProcessInfoList.Add(new BFV10_WARNING_LOGInfo() { LOG_CONTENT_MD5 = item.LOG_CONTENT_MD5, STATUS = "-2", REMARK = "处理中." });
 
@@ -108,7 +108,7 @@ namespace lorlatro.AutoManager
 
                 // 开始并发调用接口
                 // 并发
-                var parallelResult = Parallel.ForEach(objWaringInfo1, new ParallelOptions { MaxDegreeOfParallelism = 8 }, item =>
+                var parallelResult = Parallel.ForEach(objWaringInfoByMd5, new ParallelOptions { MaxDegreeOfParallelism = 8 }, item =>
                 {
                     try
                     {
