@@ -366,14 +366,14 @@ namespace lorlatro.AutoManager
                     display_jlbh = Convert.ToString(Convert.ToInt64(info.JLBH) + 100000000).Substring(1);
 
                     //默认的下一节点为领导人，当前审批处理为领导人
-                    if (dtGwId.Rows[0]["LCLX"].ToString() == 4.ToString())
+                    if (dtGwId.Rows[0]["LCLX"].ToString() == ((int)DqLclx.Js).ToString())
                     {
                         DecDJZTCount(msgid, info.JLBH, "");
                         msg = "99";
                         return true;
                     }
 
-                    if (dtGwId.Rows[0]["LCLX"].ToString() == 2.ToString())
+                    if (dtGwId.Rows[0]["LCLX"].ToString() == ((int)DqLclx.Hq).ToString())
                     {
                         DecDJZTCount(msgid, info.JLBH, "");
                         DataTable dtsplcgwitem = GetSPLCGW(info.NEXTID, "", jlbh);
@@ -409,7 +409,7 @@ namespace lorlatro.AutoManager
                         return true;
 
                     }
-                    if (dtGwId.Rows[0]["LCLX"].ToString() == 0.ToString())
+                    if (dtGwId.Rows[0]["LCLX"].ToString() == ((int)DqLclx.Begin).ToString())
                     {
                         DataTable dtsplcgwitem = new DataTable();
                         DecDJZTCount(msgid, info.JLBH, "");
@@ -421,7 +421,7 @@ namespace lorlatro.AutoManager
                         return true;
                     }
 
-                        if (dtGwId.Rows[0]["LCLX"].ToString() == 1.ToString())
+                        if (dtGwId.Rows[0]["LCLX"].ToString() == ((int)DqLclx.Bj).ToString())
                     {
                         DataTable dtspByd = new DataTable();
                         DataTable dtSplcBj = new DataTable();
@@ -788,7 +788,7 @@ namespace lorlatro.AutoManager
 
             }
 
-            if (curlclx == 0.ToString())
+            if (curlclx == ((int)DqLclx.Begin).ToString())
             {
 
                 DataTable dtsplc = new DataTable();
@@ -812,7 +812,7 @@ namespace lorlatro.AutoManager
                     }
                 }
             }
-            else if (curlclx == 1.ToString())
+            else if (curlclx == ((int)DqLclx.Bj).ToString())
             {
                 for (int i = 0; i < dtspsy.Rows.Count; i++)
                 {
@@ -822,7 +822,7 @@ namespace lorlatro.AutoManager
                     }
                 }
             }
-            else if (curlclx == 2.ToString())
+            else if (curlclx == ((int)DqLclx.Hq).ToString())
             {
                 DataTable dtsplci = new DataTable();
                 if (dtspsy.Rows.Count > 0)

@@ -39,7 +39,7 @@ namespace lorlatro.AutoManager
         {
             if (string.IsNullOrEmpty(jlbh)) return null;
             string key = "BFCONFIG" + jlbh;
-            if (ConfigurationManager.AppSettings[key] != null) return ConfigurationManager.AppSettings[key].ToString();
+            if (ConfigurationManager.AppSettings[key] != null) return ConfigurationManager.AppSettings[key];
             long jlbhValue;
             if (!long.TryParse(jlbh, out jlbhValue)) return null;
             string sql = "select CUR_VAL from BFCONFIG where LIBID=30 and JLBH =" + jlbh;
@@ -214,7 +214,6 @@ namespace lorlatro.AutoManager
         /// <param name="departments"></param>
         public void SaveWeChatBmInfo(string parentId, string parentBmdm, string fdbh, int level, int levels, string bmfs, List<Department> departments)
         {
-            AutoServiceManager fdm = new AutoServiceManager();
             int xh = 0;
             string sql = " SELECT MAX(BMDM) AS BMDM FROM WECHAT_BM WHERE BMJB=" + level;
             if (level == 1)     //总部
@@ -249,7 +248,7 @@ namespace lorlatro.AutoManager
                         WECHAT_BMInfo bm = new WECHAT_BMInfo();
                         if (string.IsNullOrEmpty(bm.DEPTID))
                         {
-                            bm.DEPTID = UpdateBHZT("WECHAT_BM").ToString();
+                            bm.DEPTID = UpdateBHZT("WECHAT_BM");
                         }
 
                         bm.BMDM = parentBmdm + (xh + i).ToString().PadLeft(int.Parse(bmfs.Substring(level, 1)), '0');
@@ -409,7 +408,6 @@ namespace lorlatro.AutoManager
         /// <returns></returns>
         public bool AutoGetBMList_ZALVEVO(ref string rMsg)
         {
-            AutoServiceManager fba = new AutoServiceManager();
             string url = System.Configuration.ConfigurationManager.AppSettings["SZCZSJUrl"];
             string sign = GetMD5("&t=TIME", "UTF-8");
             url = url + "/CoprationList?sign=" + sign + "&t=TIME";
@@ -419,10 +417,10 @@ namespace lorlatro.AutoManager
             {
                 pagestr = PostRequestData(url, args);
                 warningInfo.Error("获取组织信息数据", pagestr);
-                ResponseReturnZALVEVO rg = (ResponseReturnZALVEVO)JsonConvert.DeserializeObject<ResponseReturnZALVEVO>(pagestr);
+                ResponseReturnZALVEVO rg = JsonConvert.DeserializeObject<ResponseReturnZALVEVO>(pagestr);
                 if (rg.errcode == "0")
                 {
-                    string fdtable = fba.Get_XTCS("101") + "";
+                    string fdtable = Get_XTCS("101") + "";
                     if (string.IsNullOrEmpty(fdtable))
                     {
                         fdtable = "522222";
@@ -447,7 +445,6 @@ namespace lorlatro.AutoManager
         /// <param name="departments">数据集</param>
         public void SaveBmInfoZALVEVO(string bmfs, List<DepartmentZALVEVO> departments)
         {
-            AutoServiceManager fbm = new AutoServiceManager();
             int xh = 1;
 
             if (dao == null) dao = DataProvider.GetDao();
@@ -461,7 +458,7 @@ namespace lorlatro.AutoManager
                 {
                     isEdit = false;
                     query = new BMInfo();
-                    query.DEPTID = UpdateBHZT("BM").ToString();
+                    query.DEPTID = UpdateBHZT("BM");
                     query.DEPT_TYPE = "0"; //默认为门店
                     query.GLFS = "0";    //出库自动处理
                 }
@@ -512,17 +509,16 @@ namespace lorlatro.AutoManager
             string pagestr = string.Empty;
             try
             {
-                AutoServiceManager fdm = new AutoServiceManager();
                 string url = System.Configuration.ConfigurationManager.AppSettings["SZCZSJUrl"];  //请求url
                 string sign = GetMD5("&t=TIME", "UTF-8");
                 url = url + "/GetStaff?sign=" + sign + "&t=TIME";
                 args = "{\"idno\":\"\",\"name\":\"\"}";
-                pagestr = pagestr = PostRequestData(url, args);
+                pagestr = PostRequestData(url, args);
                 warningInfo.Error("获取人员信息数据", pagestr);
-                UserResponseReturnZALVEVO rg = (UserResponseReturnZALVEVO)JsonConvert.DeserializeObject<UserResponseReturnZALVEVO>(pagestr);
+                UserResponseReturnZALVEVO rg = JsonConvert.DeserializeObject<UserResponseReturnZALVEVO>(pagestr);
                 if (rg.errcode == "0")
                 {
-                    string fdtable = fdm.Get_XTCS("12") + "";
+                    string fdtable = Get_XTCS("12") + "";
                     if (string.IsNullOrEmpty(fdtable))
                     {
                         fdtable = "6";
@@ -567,7 +563,6 @@ namespace lorlatro.AutoManager
                                 if (bfc != null)
                                 {
                                     czy.LOGIN_PASSWORD = bfc.CUR_VAL;
-                                    List<byte[]> loginpwd = new List<byte[]>();
                                     Security sc = new Security();
                                     czy.LOGIN_PASSWORD = sc.EncryptStr(czy.LOGIN_PASSWORD.PadRight(12, ' '));
                                 }
@@ -663,7 +658,6 @@ namespace lorlatro.AutoManager
         /// <returns></returns>
         public bool AutoXTCZYJY(ref string rMsg)
         {
-            AutoServiceManager fda = new AutoServiceManager();
             try
             {
 
@@ -814,7 +808,6 @@ namespace lorlatro.AutoManager
             string appKey = string.Empty;
             string appSecret = string.Empty;
             string ret = string.Empty;
-            string access_token = "";
 
             try
             {
@@ -828,7 +821,6 @@ namespace lorlatro.AutoManager
                     appKey = ArrData.Rows[0]["APPKEY"].ToString();
                     appSecret = ArrData.Rows[0]["APPSECRET"].ToString();
                 }
-                string timestamp = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
 
                 Dictionary<string, string> PostDic = new Dictionary<string, string>();
                 PostDic.Add("grant_type", "client_credentials");

@@ -147,7 +147,6 @@ namespace lorlatro.AutoManager
 
         public bool AutoGetQyWeixinUserinfo(ref string rMsg)
         {
-            AutoServiceManager service = new AutoServiceManager();
 
 
             if (string.IsNullOrEmpty(accessToken))
@@ -172,7 +171,7 @@ namespace lorlatro.AutoManager
                 ResponseReturn result = JsonConvert.DeserializeObject<ResponseReturn>(tjson);
                 if (result.errcode == "0")
                 {                   
-                    string bmfs = service.Get_XTCS("101");
+                    string bmfs = Get_XTCS("101");
                     if (string.IsNullOrEmpty(bmfs))
                     {
                         bmfs = "522222";
@@ -207,7 +206,6 @@ namespace lorlatro.AutoManager
         /// <param name="departments"></param>
         public void SaveBmInfo(string parentId,string parentBmdm,int level,int levels,string bmfs,List<Department> departments)
         {
-            AutoServiceManager service = new AutoServiceManager();
             int max_bmdm = 0;
             string sql = @" SELECT MAX(BMDM) AS BMDM FROM BM WHERE BMJB=" + level;
             if (level == 1)
@@ -247,7 +245,7 @@ namespace lorlatro.AutoManager
                         BMInfo newBM = new BMInfo();
                         if (string.IsNullOrEmpty(newBM.DEPTID))
                         {
-                            newBM.DEPTID = UpdateBHZT("BM").ToString();
+                            newBM.DEPTID = UpdateBHZT("BM");
                         }
                         newBM.BMDM = parentBmdm + (max_bmdm + bmdm).ToString().PadLeft(int.Parse(bmfs.Substring(level, 1)), '0');//10101,010201
                         bmdm++;

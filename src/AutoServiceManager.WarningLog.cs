@@ -34,9 +34,9 @@ namespace lorlatro.AutoManager
             rMsg = "";
             bool result = true;
 
-            string serverUrl = ConfigurationManager.AppSettings["bfplatServerUrl"] == null ? "" : ConfigurationManager.AppSettings["bfplatServerUrl"].ToString();
-            string appKey = ConfigurationManager.AppSettings["bfplatAppKey"] == null ? "" : ConfigurationManager.AppSettings["bfplatAppKey"].ToString();
-            string appSecret = ConfigurationManager.AppSettings["bfplatAppSecret"] == null ? "" : ConfigurationManager.AppSettings["bfplatAppSecret"].ToString();
+            string serverUrl = ConfigurationManager.AppSettings["bfplatServerUrl"] == null ? "" : ConfigurationManager.AppSettings["bfplatServerUrl"];
+            string appKey = ConfigurationManager.AppSettings["bfplatAppKey"] == null ? "" : ConfigurationManager.AppSettings["bfplatAppKey"];
+            string appSecret = ConfigurationManager.AppSettings["bfplatAppSecret"] == null ? "" : ConfigurationManager.AppSettings["bfplatAppSecret"];
             string apiName = "BFPLAT.B2COUT.MESSAGE.SEND";
 
             try
@@ -68,8 +68,6 @@ namespace lorlatro.AutoManager
                             TEMPLATEID = g.Max((c => c.TEMPLATEID)),
                             TIMES = g.Sum(c => c.TIMES)
                         }).ToList();
-                IDataProvider dataProvider = this.DataProvider;
-
                 this.warningInfo.Error("BFV10预警推送数据", objWaringInfoByMd5);
                 Dictionary<string, int> dict = new Dictionary<string, int>();
 
@@ -234,9 +232,9 @@ namespace lorlatro.AutoManager
             rMsg = "";
             bool result = true;
 
-            string serverUrl = ConfigurationManager.AppSettings["bfplatServerUrl"] == null ? "" : ConfigurationManager.AppSettings["bfplatServerUrl"].ToString();
-            string appKey = ConfigurationManager.AppSettings["bfplatAppKey"] == null ? "" : ConfigurationManager.AppSettings["bfplatAppKey"].ToString();
-            string appSecret = ConfigurationManager.AppSettings["bfplatAppSecret"] == null ? "" : ConfigurationManager.AppSettings["bfplatAppSecret"].ToString();
+            string serverUrl = ConfigurationManager.AppSettings["bfplatServerUrl"] == null ? "" : ConfigurationManager.AppSettings["bfplatServerUrl"];
+            string appKey = ConfigurationManager.AppSettings["bfplatAppKey"] == null ? "" : ConfigurationManager.AppSettings["bfplatAppKey"];
+            string appSecret = ConfigurationManager.AppSettings["bfplatAppSecret"] == null ? "" : ConfigurationManager.AppSettings["bfplatAppSecret"];
             string apiName = "BFPLAT.DINGDING.MESSAGE.SEND";
 
 

@@ -647,8 +647,6 @@ namespace lorlatro.AutoManager
             ssinfo.DB_TYPE = dtsys.Columns.Contains("DB_TYPE") ? dtsys.Rows[0]["DB_TYPE"].ToString() : "";
             byte[] bSrcOld = (byte[])dtsys.Rows[0]["VAL"];
 
-            BaseUtilsNew.Security security = new BaseUtilsNew.Security();
-
             byte[] bSrc = BaseUtilsNew.Security.DesDecrypt(Keys, bSrcOld);
 
             ssinfo.PWD = Encoding.Default.GetString(bSrc).TrimEnd('\0');
