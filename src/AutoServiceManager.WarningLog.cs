@@ -58,14 +58,14 @@ namespace lorlatro.AutoManager
                         {
                             LOG_CONTENT_MD5 = g.Key.LOG_CONTENT_MD5,
                             ID = g.Max(c => c.ID),
-                            DJSJ = g.Max((c => c.DJSJ)),
-                            LOGID = g.Max((c => c.LOGID)),
+                            DJSJ = g.Max(c => c.DJSJ),
+                            LOGID = g.Max(c => c.LOGID),
                             LOG_CONTENT = g.FirstOrDefault().LOG_CONTENT,
-                            SYSID = g.Max((c => c.SYSID)),
-                            SENDTYPE = g.Max((c => c.SENDTYPE)),
-                            SENDUSERS = g.Max((c => c.SENDUSERS)),
-                            CHANNELID = g.Max((c => c.CHANNELID)),
-                            TEMPLATEID = g.Max((c => c.TEMPLATEID)),
+                            SYSID = g.Max(c => c.SYSID),
+                            SENDTYPE = g.Max(c => c.SENDTYPE),
+                            SENDUSERS = g.Max(c => c.SENDUSERS),
+                            CHANNELID = g.Max(c => c.CHANNELID),
+                            TEMPLATEID = g.Max(c => c.TEMPLATEID),
                             TIMES = g.Sum(c => c.TIMES)
                         }).ToList();
                 this.warningInfo.Error("BFV10预警推送数据", objWaringInfoByMd5);
@@ -471,7 +471,7 @@ namespace lorlatro.AutoManager
 
 
                 List<BFV10_WARNING_LOGExtInfo> result = new List<BFV10_WARNING_LOGExtInfo>();
-                BFV10_WARNING_LOGExtInfo[] lists = dataProvider1.ExecuteList(maxRecord, beginIndex, typeof(BFV10_WARNING_LOGExtInfo), strSQL + " ORDER BY LOGID", null) as BFV10_WARNING_LOGExtInfo[]; ;
+                BFV10_WARNING_LOGExtInfo[] lists = dataProvider1.ExecuteList(maxRecord, beginIndex, typeof(BFV10_WARNING_LOGExtInfo), strSQL + " ORDER BY LOGID", null) as BFV10_WARNING_LOGExtInfo[];
                 result.AddRange(lists.ToList());
                 return result;
 
