@@ -58,8 +58,7 @@ namespace lorlatro.AutoManager
                     warningInfo.Error("获取4A平台组织数据", sp);
                     if (sp.code == "1000")
                     {
-                        Save4ABminfo(sp.data, Url_4AQueryDepartment, accessToken, authKey);
-                        return true;
+                        return Save4ABminfo(sp.data, Url_4AQueryDepartment, accessToken, authKey);
                     }
                     else
                     {
@@ -137,7 +136,7 @@ namespace lorlatro.AutoManager
                 warningInfo.Error("获取4A平台组织分页数据", sp);
                 if (sp.code == "1000")
                 {
-                    Save4ABminfo(sp.data, url, accesstoken, appId);
+                    return Save4ABminfo(sp.data, url, accesstoken, appId);
                 }
                 else
                 {
@@ -328,8 +327,7 @@ namespace lorlatro.AutoManager
                     warningInfo.Error("获取4A平台用户数据", sp.code, sp.msg);
                     if (sp.code == "1000")
                     {
-                        Save4AUserinfo(sp.data, Url_4AQueryUser, accessToken, authKey);
-                        return true;
+                        return Save4AUserinfo(sp.data, Url_4AQueryUser, accessToken, authKey);
                     }
                     else
                     {
@@ -411,7 +409,7 @@ namespace lorlatro.AutoManager
                 warningInfo.Error("获取4A平台组织分页数据", sp.code, sp.msg);
                 if (sp.code == "1000")
                 {
-                    Save4AUserinfo(sp.data, url, accesstoken, appId);
+                    return Save4AUserinfo(sp.data, url, accesstoken, appId);
                 }
                 else
                 {

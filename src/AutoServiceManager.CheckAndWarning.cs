@@ -316,8 +316,7 @@ namespace lorlatro.AutoManager
                         var errors = string.Empty;
                         cts.Cancel();
                     }
-
-                    if (task.Result == false)
+                    else if (task.Result == false)
                     {
 
                     }
@@ -326,6 +325,8 @@ namespace lorlatro.AutoManager
             catch (Exception e)
             {
                 warningInfo.Error("BFV10预警推送失败", e);
+                rmsg = e.Message;
+                result = false;
             }
 
             return result;
@@ -707,6 +708,8 @@ namespace lorlatro.AutoManager
             catch (Exception ex)
             {
                 warningInfo.Error("BFV10预警推送失败", ex);
+                rmsg = ex.Message;
+                result = false;
             }
 
             return result;

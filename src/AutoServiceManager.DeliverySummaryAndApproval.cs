@@ -153,6 +153,11 @@ namespace lorlatro.AutoManager
                     else
                     {
                         var sysinfo = GetSysteminfo(apisystem);
+                        if (sysinfo == null)
+                        {
+                            warningInfo.Error("BFV10自动调用审批流程服务:未定义系统信息", apisystem, dr);
+                            continue;
+                        }
 
                         DataProvider.IDataProvider DataProvider = null;
                         DataProviderConfigInfo dataProviderConfig = new DataProviderConfigInfo(sysinfo.CONN_STR, sysinfo.MC, sysinfo.PWD,
@@ -240,6 +245,8 @@ namespace lorlatro.AutoManager
             catch (Exception exp)
             {
                 warningInfo.Error("BFV10自动调用审批流程服务",exp);
+                rMsg = exp.Message;
+                ret = false;
             }
             return ret;
         }

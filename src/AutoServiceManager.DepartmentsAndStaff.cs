@@ -82,7 +82,8 @@ namespace lorlatro.AutoManager
                 if (!string.IsNullOrEmpty(corpid) && !string.IsNullOrEmpty(secret))
                 {
                     string token = "";
-                    if (GetCache<string>("LORLATRO_FDBH_WECHAT_ACCESTOKEN_") == null)
+                    bool cachedToken = GetCache<string>("LORLATRO_FDBH_WECHAT_ACCESTOKEN_") != null;
+                    if (!cachedToken)
                     {
                         GetAccess_token(corpid, secret, "");
                     }
@@ -109,10 +110,15 @@ namespace lorlatro.AutoManager
 
                                 SaveWeChatBmInfo("0", "", "", 1, levels, fdtable, rg.department);
                             }
-                            else if (rg.errcode == "40014" || rg.errcode == "42001")
+                            else if ((rg.errcode == "40014" || rg.errcode == "42001") && cachedToken)
                             {
                                 System.Web.HttpRuntime.Cache.Remove("LORLATRO_FDBH_WECHAT_ACCESTOKEN_");
-                                AutoGetWeChatDepartmentList(ref rMsg);
+                                return AutoGetWeChatDepartmentList(ref rMsg);
+                            }
+                            else
+                            {
+                                rMsg = rg.errmsg;
+                                return false;
                             }
                             return true;
                         }
@@ -121,6 +127,11 @@ namespace lorlatro.AutoManager
                             warningInfo.Error("获取企业微信组织架构错误", requestUrl, pageStr, errr);
                             return false;
                         }
+                    }
+                    else
+                    {
+                        rMsg = "获取企业微信token失败";
+                        return false;
                     }
                 }
                 else
@@ -151,7 +162,8 @@ namespace lorlatro.AutoManager
                             warningInfo.Error("获取企业微信组织信息数据:门店参数corpid", corpid);
                             warningInfo.Error("获取企业微信组织信息数据:门店参数secret", "******");
                             string token = "";
-                            if (GetCache<string>("LORLATRO_FDBH_WECHAT_ACCESTOKEN_" + fddef.FDBH) == null)
+                            bool cachedToken = GetCache<string>("LORLATRO_FDBH_WECHAT_ACCESTOKEN_" + fddef.FDBH) != null;
+                            if (!cachedToken)
                             {
                                 GetAccess_token(corpid, secret, fddef.FDBH);
                             }
@@ -179,10 +191,10 @@ namespace lorlatro.AutoManager
 
                                         SaveWeChatBmInfo("0", "", fddef.FDBH, 1, levels, fdtable, rg.department);
                                     }
-                                    else if (rg.errcode == "40014" || rg.errcode == "42001")
+                                    else if ((rg.errcode == "40014" || rg.errcode == "42001") && cachedToken)
                                     {
                                         System.Web.HttpRuntime.Cache.Remove("LORLATRO_FDBH_WECHAT_ACCESTOKEN_" + fddef.FDBH);
-                                        AutoGetWeChatDepartmentList(ref rMsg);
+                                        return AutoGetWeChatDepartmentList(ref rMsg);
                                     }
                                 }
                                 catch (Exception errr)
@@ -870,7 +882,7 @@ namespace lorlatro.AutoManager
             {
                 if (i > 0)
                     builder.Append("&");
-                builder.AppendFormat("{0}={1}", item.Key, item.Value);
+                builder.AppendFormat("{0}={1}", item.Key, System.Web.HttpUtility.UrlEncode(item.Value));
                 i++;
             }
             byte[] data = Encoding.UTF8.GetBytes(builder.ToString());
@@ -914,9 +926,11 @@ namespace lorlatro.AutoManager
                 reqStream.Write(bs, 0, bs.Length);
                 reqStream.Close();
             }
-            HttpWebResponse response = (HttpWebResponse)req.GetResponse();
-            StreamReader sr = new StreamReader(response.GetResponseStream(), System.Text.Encoding.UTF8);
-            return sr.ReadToEnd();
+            using (HttpWebResponse response = (HttpWebResponse)req.GetResponse())
+            using (StreamReader sr = new StreamReader(response.GetResponseStream(), System.Text.Encoding.UTF8))
+            {
+                return sr.ReadToEnd();
+            }
         }
         #endregion
 

@@ -148,7 +148,7 @@ namespace lorlatro.AutoManager
         public bool AutoGetQyWeixinUserinfo(ref string rMsg)
         {
 
-
+            bool cachedToken = !string.IsNullOrEmpty(accessToken);
             if (string.IsNullOrEmpty(accessToken))
             {
                 if (!GetAccess_token())
@@ -179,10 +179,15 @@ namespace lorlatro.AutoManager
                     int levels= int.Parse(bmfs.Substring(0, 1));
                     SaveBmInfo("0","",1, levels, bmfs, result.department);                    
                 }
-                else if(result.errcode== "40014" || result.errcode== "42001")//重新获取accesstoken
+                else if((result.errcode== "40014" || result.errcode== "42001") && cachedToken)//重新获取accesstoken
                 {
                     accessToken = "";
-                    AutoGetQyWeixinUserinfo(ref rMsg);
+                    return AutoGetQyWeixinUserinfo(ref rMsg);
+                }
+                else
+                {
+                    rMsg = result.errmsg;
+                    return false;
                 }
                
                 return true;

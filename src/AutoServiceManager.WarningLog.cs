@@ -162,6 +162,7 @@ namespace lorlatro.AutoManager
                     }
 
                 });
+                httpClient.Dispose();
 
                 if (updateProcessInfoList.Count > 0)
                 {
@@ -191,6 +192,8 @@ namespace lorlatro.AutoManager
             catch (Exception exp)
             {
                 warningInfo.Error("BFV10预警推送失败", exp);
+                rMsg = exp.Message;
+                result = false;
             }
 
 
@@ -283,6 +286,8 @@ namespace lorlatro.AutoManager
             catch (Exception exp)
             {
                 warningInfo.Error("BFV10预警推送失败", exp);
+                rMsg = exp.Message;
+                result = false;
             }
 
 

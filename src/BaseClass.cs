@@ -214,7 +214,7 @@ namespace lorlatro.AutoManager
                         CHARSET = "utf8";
                     }
                     str = "";
-                    string[] sour = dataProviderConfigInfo.CONNSTR.Split(',');
+                    string[] sour = appsever.Split(',');
                     string Host = sour[0];
                     string Port = sour[1];
                     string Database = sour[2];

@@ -18,11 +18,11 @@ namespace lorlatro.AutoManager
                 string paramString = JsonConvert.SerializeObject(param);
                 using (var content = new StringContent(paramString, Encoding.UTF8))
                 {
-                    content.Headers.ContentType= new System.Net.Http.Headers.MediaTypeHeaderValue("application/json");
-                    HttpResponseMessage response = client.PostAsync(httpRequestUrl, content).Result;
+                    content.Headers.ContentType= new System.Net.Http.Headers.MediaTypeHeaderValue(contentType);
+                    HttpResponseMessage response = await client.PostAsync(httpRequestUrl, content).ConfigureAwait(false);
                     if (response != null && response.IsSuccessStatusCode)
                     {
-                        string result = await response.Content.ReadAsStringAsync();
+                        string result = await response.Content.ReadAsStringAsync().ConfigureAwait(false);
 
                         if (typeof(TOut) == typeof(string))
                         {
@@ -52,7 +52,7 @@ namespace lorlatro.AutoManager
 
             serverUrl = serverUrl + (serverUrl.Contains("?")? "&" :"?")  + "source=" + sourceKey + "&dest=BFPLAT&op=" + op + "&verifycode=" + strQM;
 
-            var tOutObject = await SendPostRequest<BfplatBaseResponse<TOut>, BfplatBaseRequest<TIn>>(client, serverUrl, inputOjbect); 
+            var tOutObject = await SendPostRequest<BfplatBaseResponse<TOut>, BfplatBaseRequest<TIn>>(client, serverUrl, inputOjbect).ConfigureAwait(false);
             return tOutObject;
         }
         #endregion
@@ -121,7 +121,7 @@ namespace lorlatro.AutoManager
         /// <summary>
         /// 服务器返回时间戳
         /// </summary>
-        public string TimeSamp { get;private set; }
+        public string TimeSamp { get; set; }
 
         /// <summary>
         /// 服务器签名校验信息

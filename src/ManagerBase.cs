@@ -253,13 +253,13 @@ namespace lorlatro.AutoManager
         protected ManagerBase GetManager(Type typeDao)
         {
             return (ManagerBase)Activator.CreateInstance(typeDao, BindingFlags.NonPublic | BindingFlags.Instance,
-             null, new object[] { _dataProvider }, null);
+             null, new object[] { DataProvider }, null);
         }
 
         protected Manager GetManager<Manager>() where Manager : ManagerBase
         {
             return (Manager)Activator.CreateInstance(typeof(Manager), BindingFlags.NonPublic | BindingFlags.Instance,
-             null, new object[] { _dataProvider }, null);
+             null, new object[] { DataProvider }, null);
         }
         /// <summary>
         /// BeginTransaction
@@ -634,6 +634,10 @@ namespace lorlatro.AutoManager
             if (drs.Length > 0)
             {
                 dtsys = drs.CopyToDataTable();
+            }
+            else
+            {
+                return null;
             }
 
             SYSTEMINFOInfo ssinfo = new SYSTEMINFOInfo();

@@ -78,6 +78,33 @@ namespace Tests
         }
 
         [Fact]
+        public void ProcessSPLCService_SkipsAnEarlierStepOfAnUndefinedSystemAndProcessesTheNext()
+        {
+            Flow("splc-secret", "12, 1;13, 0", null);
+            Db.Exec("INSERT INTO ZS_SPLCBZ (ID, JLBH, MSGID, LCLX, SPGWID, APINAME, APIDATA, BJ_APIRESULT, APISYSTEM, APIDATASQL) "
+                    + "SELECT 21, JLBH, MSGID, LCLX, SPGWID, APINAME, APIDATA, BJ_APIRESULT, 9, APIDATASQL FROM ZS_SPLCBZ WHERE ID = 11",
+                "INSERT INTO ZS_DJSPITEM (JLBH, ID, DM, SBID, SEQUE, SPGWID, SPR, SPSJ, SPJG, NEXTID, WCBJ, MSGID, STATUS) VALUES (5002, 10, '0', 0, 5, 1, 7, SYSDATE - INTERVAL 1 DAY, 1, 21, 1, 100, 0)");
+
+            Run();
+
+            Assert.Equal("0", Db.Scalar("SELECT STATUS FROM ZS_DJSPITEM WHERE JLBH = 5002"));
+            Assert.Equal("10:7:1:11:1:\"accepted BFPLAT.ERP.ORDER.CHECK #1\"", Item(1));
+        }
+
+        [Fact]
+        public void ProcessSPLCService_FailsWithTheMessageOfAFailingDataQuery()
+        {
+            Flow("splc-secret", "12, 1", null);
+            Db.Exec("UPDATE ZS_SPLCBZ SET APIDATASQL = 'SELECT JLBH FROM NO_SUCH_TABLE WHERE JLBH=:JLBH' WHERE ID = 11");
+            string msg = "";
+
+            Assert.False(AutoServiceManager.S_AutoProcessSPLCService(ref msg));
+
+            Assert.Contains("no_such_table", msg, System.StringComparison.OrdinalIgnoreCase);
+            Assert.Equal("0", Db.Scalar("SELECT STATUS FROM ZS_DJSPITEM WHERE JLBH = 5001"));
+        }
+
+        [Fact]
         public void ProcessSPLCService_RefusedByTheGatewaySetsStatusThreeWithItsMessage()
         {
             Flow("wrong-secret", "12, 1", null);

@@ -51,6 +51,19 @@ namespace Tests
         }
 
         [Fact]
+        public void BmList_SendsAClientSecretWithFormCharactersIntact()
+        {
+            Reset();
+            Db.Exec("UPDATE BFSYS_APPS SET APPSECRET = '4a+secret&x=1' WHERE APPNAME = '4A平台token地址'");
+            string msg = "";
+            Source("4a+secret&x=1", Department("D01", "Group"), "");
+
+            Assert.True(AutoServiceManager.S_AutoGetBmList(ref msg), msg);
+
+            Assert.Equal("D01", Db.Scalar("SELECT DEPNUM FROM IMP_BM"));
+        }
+
+        [Fact]
         public void BmList_WithWrongClientCredentialsFailsAndWritesNothing()
         {
             Reset();

@@ -146,6 +146,22 @@ namespace Tests
         }
 
         [Fact]
+        public void WarningMessageAndNew_FailWithTheMessageOfAFailingSourceQuery()
+        {
+            foreach (Job job in new Job[] { AutoServiceManager.S_WarningMessage, AutoServiceManager.S_WarningMessageNew })
+            {
+                Reset(false);
+                Check(0, "SELECT JLBH FROM NO_SUCH_TABLE");
+                string msg = "";
+
+                Assert.False(job(ref msg));
+
+                Assert.NotEmpty(msg);
+                Assert.Equal("", Db.Scalar("SELECT LAST_EXEC_TIME FROM BFCHECKDEF"));
+            }
+        }
+
+        [Fact]
         public void WarningMessageNew_LeavesADefinitionThatIsNotDue()
         {
             foreach (string[] notDue in new[] { new[] { "SYSDATE", "4" }, new[] { "SYSDATE - INTERVAL 10 MINUTE", "2" } })

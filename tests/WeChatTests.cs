@@ -71,6 +71,17 @@ namespace Tests
         }
 
         [Fact]
+        public void WeChatDepartmentList_WithAWrongHeadquartersSecretFailsAndWritesNothing()
+        {
+            Reset("115");
+            Source(Corp("hq-corp", "another-secret", Departments, ""));
+
+            Assert.Equal("获取企业微信token失败", Run(false, false));
+
+            Assert.Equal("0", Db.Scalar("SELECT COUNT(1) FROM WECHAT_BM"));
+        }
+
+        [Fact]
         public void QyWeixinUserinfo_SavesDepartmentsAndMembersOnceAndUpdatesThemOnTheNextRun()
         {
             Reset("101");
