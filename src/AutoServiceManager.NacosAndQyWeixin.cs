@@ -148,8 +148,9 @@ namespace lorlatro.AutoManager
         public bool AutoGetQyWeixinUserinfo(ref string rMsg)
         {
 
+
             bool cachedToken = !string.IsNullOrEmpty(accessToken);
-            if (string.IsNullOrEmpty(accessToken))
+            if (!cachedToken)
             {
                 if (!GetAccess_token())
                 {

@@ -630,15 +630,11 @@ namespace lorlatro.AutoManager
             DataTable dt = DataProvider.ExecuteTable(strSql);
 
             DataRow[] drs = dt.Select("ID=" + id);
-            DataTable dtsys = dt.Clone();
-            if (drs.Length > 0)
-            {
-                dtsys = drs.CopyToDataTable();
-            }
-            else
+            if (drs.Length == 0)
             {
                 return null;
             }
+            DataTable dtsys = drs.CopyToDataTable();
 
             SYSTEMINFOInfo ssinfo = new SYSTEMINFOInfo();
 
